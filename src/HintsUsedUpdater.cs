@@ -1,0 +1,24 @@
+using UnityEngine;
+
+//Makes the hint counter in the pause menu work
+
+[RequireComponent(typeof(TextMesh))]
+public class HintsUsedUpdater : MonoBehaviour
+{
+    TextMesh temp;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        temp = GetComponent<TextMesh>();
+        NetworkManager.instance.myEvents.OnLobbyInfo.AddListener(SetInfo);
+        // The one-second delayed call covers the case where lobby info arrived before the listener
+        // was added.
+        Invoke("SetInfo", 1);
+    }
+
+    public void SetInfo()
+    {
+        temp.text = NetworkManager.instance.hintsUsed.ToString();
+    }
+}

@@ -1,0 +1,60 @@
+using UnityEngine;
+using Steamworks;
+
+//Handles editor based achievement, same as hollowAchievement
+
+public class IllusionAchievementManager : MonoBehaviour
+{
+    public float AchievementRoomTime;
+    [HideInInspector]
+    public string AchFinishedID = "ACH_COMPLETE_ILLUSION";
+    [HideInInspector]
+    public string AchFinishedOnTimeID = "ACH_TIMEDCOMP_ILLUSION";
+    [HideInInspector]
+    public string AchFinishedNoHintsID = "ACH_NOHINTCOMP_ILLUSION";
+    void Awake()
+    {
+    }
+    void Start()
+    {
+        // Stats must be requested from Steam before SetAchievement and StoreStats take effect.
+        SteamUserStats.RequestUserStats(SteamUser.GetSteamID());
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+
+    public void completeRoom()
+    {
+        if (GameManager.instance && AchievementManager.instance)
+        {
+            // "On time" means the remaining time is at least AchievementRoomTime minutes.
+            if (GameManager.instance.getTimeNum() >= AchievementRoomTime * 60)
+            {
+                setAchievement(AchFinishedOnTimeID);
+            }
+            // This checks the hint index, not the count of hints taken.
+            if (GameManager.instance.getHintCounter() == 0)
+            {
+                setAchievement(AchFinishedNoHintsID);
+            }
+            setAchievement(AchFinishedID);
+        }
+        else
+        {
+            Debug.LogWarning("Either the game or the achievement manager has not been properly initialized. Did you start the game from lobby? Is steam running?");
+        }
+    }
+
+    public bool setAchievement(string name)
+    {
+        // Returns whether Steam accepted the store request. It does not confirm that the
+        // achievement unlocked.
+        SteamUserStats.SetAchievement(name);
+
+        return SteamUserStats.StoreStats();
+    }
+}

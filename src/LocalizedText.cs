@@ -1,0 +1,43 @@
+using UnityEngine;
+using UnityEngine.UI;
+/// <summary>
+/// Fills a UI Text from its key and refreshes on every language change.
+/// </summary>
+public class LocalizedText : MonoBehaviour
+{
+    public string key;
+
+    private Text text;
+
+    // Start is called before the first frame update
+    void Awake()
+    {
+        text = GetComponent<Text>();
+    }
+
+    void Start()
+    {
+        if (Singleton<LocalizationManager>.instance)
+        {
+            Singleton<LocalizationManager>.instance.myEvents.OnChange.AddListener(UpdateContents);
+            UpdateContents();
+        }
+    }
+
+    public void UpdateContents()
+    {
+        text.text = Singleton<LocalizationManager>.instance.GetLocalizedValue(key);
+        
+        Color temp = text.color;
+        // Text made invisible by a zero alpha is made opaque once a value is shown.
+        if (temp.a == 0)
+            temp.a = 1;
+        text.color = temp;
+    }
+
+    void OnDestroy()
+    {
+        if (Singleton<LocalizationManager>.instance)
+            Singleton<LocalizationManager>.instance.myEvents.OnChange.RemoveListener(UpdateContents);
+    }
+}
