@@ -33,8 +33,7 @@ public class LetterEmissionManager : MonoBehaviour
             }
         }
         if(temp){
-            // Black times any factor stays black, so both branches set the same colour.
-            mat.SetColor("_EmissionColor", Color.black * Mathf.LinearToGammaSpace(maxIntensity));
+            mat.SetColor("_EmissionColor", Color.white * Mathf.LinearToGammaSpace(maxIntensity));
         }
         else
         {

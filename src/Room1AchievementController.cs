@@ -96,7 +96,7 @@ public class Room1AchievementController : Singleton<Room1AchievementController>
                 Singleton<AchievementManager>.instance.setAchievement(achConfig.AchFinishedOnTimeID);
             }
 
-            uint count = Singleton<GameManager>.instance.getHintCounter();
+            int count = Singleton<GameManager>.instance.getHintCounter();
             if (count == 0)
             {
                 Singleton<AchievementManager>.instance.setAchievement(achConfig.AchFinishedNoHintsID);

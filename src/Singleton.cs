@@ -25,6 +25,7 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour {
             }
         }
     }
+    public static T S { get { return instance; } }
     /// <summary>
     /// Clears the cache so the next access searches the scene again.
     /// </summary>

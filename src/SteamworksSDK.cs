@@ -154,7 +154,7 @@ public class SteamworksSDK : MonoBehaviour, INetworkSDK
     }
 
     /// <summary>
-    /// Reads the lowercase "ready" key written in OnLobbyEntered, LeaveLobby and OnApplicationQuit.
+    /// Reads the "ready" key written by SetReady, OnLobbyEntered, LeaveLobby and OnApplicationQuit.
     /// </summary>
     public bool GetMemberReady(ulong memberId)
     {
@@ -508,11 +508,11 @@ public class SteamworksSDK : MonoBehaviour, INetworkSDK
     }
 
     /// <summary>
-    /// Reads the "Ready" key written by SetReady.
+    /// Reads the local member's "ready" key.
     /// </summary>
     public bool MyReady
     {
-        get { return SteamMatchmaking.GetLobbyMemberData(currentLobby, myId, "Ready").CompareTo("t") == 0; }
+        get { return SteamMatchmaking.GetLobbyMemberData(currentLobby, myId, "ready").CompareTo("t") == 0; }
     }
     
     public ulong LobbyOwner
@@ -633,11 +633,11 @@ public class SteamworksSDK : MonoBehaviour, INetworkSDK
     {
         if (toSet)
         {
-            SteamMatchmaking.SetLobbyMemberData(currentLobby, "Ready", "t");
+            SteamMatchmaking.SetLobbyMemberData(currentLobby, "ready", "t");
         }
         else
         {
-            SteamMatchmaking.SetLobbyMemberData(currentLobby, "Ready", "f");
+            SteamMatchmaking.SetLobbyMemberData(currentLobby, "ready", "f");
         }
     }
 

@@ -8,7 +8,7 @@ using VRTK;
 
 public class interactableSwitch : VRTK_InteractableObject
 {
-    public UsableSwitch toEnable;
+    public interactableSwitch toEnable;
     networkSwitch netSw;
 
     public bool hasLock;

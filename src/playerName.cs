@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker component with no data. It only tags an object.
+/// </summary>
+public class playerName : MonoBehaviour
+{
+}

@@ -1,0 +1,145 @@
+// Stand-in for Unity's Collider family, Rigidbody and Collision (engine not available here): shapes give
+// world bounds for Physics.Raycast; Rigidbody holds its state (no simulation).
+using System;
+
+namespace UnityEngine
+{
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+        public bool isTrigger { get; set; }
+        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+
+        // World axis-aligned box around the local shape's box, through the transform (scale included).
+        public Bounds bounds
+        {
+            get
+            {
+                LocalBox(out Vector3 c, out Vector3 s);
+                Vector3 h = s * 0.5f;
+                Bounds b = new Bounds(transform.TransformPoint(c - h), Vector3.zero);
+                for (int i = 1; i < 8; i++)
+                    b.Encapsulate(transform.TransformPoint(c + new Vector3((i & 1) != 0 ? h.x : -h.x, (i & 2) != 0 ? h.y : -h.y, (i & 4) != 0 ? h.z : -h.z)));
+                return b;
+            }
+        }
+
+        internal virtual void LocalBox(out Vector3 center, out Vector3 size) { center = Vector3.zero; size = Vector3.one; }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center;
+        public Vector3 size = Vector3.one;
+        internal override void LocalBox(out Vector3 c, out Vector3 s) { c = center; s = size; }
+    }
+
+    public class SphereCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f;
+        internal override void LocalBox(out Vector3 c, out Vector3 s) { c = center; s = Vector3.one * radius * 2f; }
+    }
+
+    public class CapsuleCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f, height = 2f;
+        public int direction = 1;
+        internal override void LocalBox(out Vector3 c, out Vector3 s)
+        {
+            c = center;
+            s = Vector3.one * radius * 2f;
+            s[direction] = Math.Max(height, radius * 2f);
+        }
+    }
+
+    public class Rigidbody : Component
+    {
+        public bool isKinematic { get; set; }
+        public bool useGravity { get; set; } = true;
+        public Vector3 velocity { get; set; }
+        public Vector3 angularVelocity { get; set; }
+        public float mass { get; set; } = 1f;
+        public float drag { get; set; }
+        public float angularDrag { get; set; } = 0.05f;
+
+        // Applied to velocity at once (one fixed step for continuous modes); nothing moves it.
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        {
+            if (isKinematic) return;
+            switch (mode)
+            {
+                case ForceMode.Force: velocity += force / mass * Time.fixedDeltaTime; break;
+                case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
+                case ForceMode.Impulse: velocity += force / mass; break;
+                default: velocity += force; break;
+            }
+        }
+    }
+
+    public class Collision
+    {
+        public Collision(Collider collider, Vector3 relativeVelocity = default)
+        {
+            this.collider = collider;
+            this.relativeVelocity = relativeVelocity;
+        }
+
+        public Collider collider { get; }
+        public Vector3 relativeVelocity { get; }
+        public GameObject gameObject => collider != null ? collider.gameObject : null;
+        public Transform transform => collider != null ? collider.transform : null;
+        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
+    }
+
+    [Flags]
+    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+
+    // Moves its transform; stands on the nearest non-trigger collider below (found with a ray), else falls freely.
+    public class CharacterController : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f, height = 2f, stepOffset = 0.3f;
+        public Vector3 velocity { get; private set; }
+        public bool isGrounded { get; private set; }
+        float fallSpeed;
+
+        internal override void LocalBox(out Vector3 c, out Vector3 s)
+        {
+            c = center;
+            s = new Vector3(radius * 2f, Math.Max(height, radius * 2f), radius * 2f);
+        }
+
+        public CollisionFlags Move(Vector3 motion)
+        {
+            Vector3 from = transform.position, to = from + motion;
+            float foot = center.y - height * 0.5f;
+            isGrounded = false;
+            if (motion.y <= 0f)
+            {
+                bool trig = Physics.queriesHitTriggers;
+                Physics.queriesHitTriggers = false;
+                Ray down = new Ray(new Vector3(to.x, from.y + foot + stepOffset, to.z), Vector3.down);
+                bool hit = Physics.Cast(down, out RaycastHit h, stepOffset - motion.y + 0.001f, Physics.AllLayers, gameObject);
+                Physics.queriesHitTriggers = trig;
+                if (hit && to.y + foot <= h.point.y + 0.001f)
+                {
+                    to.y = h.point.y - foot;
+                    isGrounded = true;
+                }
+            }
+            transform.position = to;
+            velocity = Time.deltaTime > 0f ? (to - from) / Time.deltaTime : Vector3.zero;
+            return isGrounded ? CollisionFlags.Below : CollisionFlags.None;
+        }
+
+        // Speed in units per second on x/z; gravity builds up while not grounded.
+        public bool SimpleMove(Vector3 speed)
+        {
+            fallSpeed = isGrounded ? 0f : fallSpeed + Physics.gravity.y * Time.deltaTime;
+            Move(new Vector3(speed.x, fallSpeed, speed.z) * Time.deltaTime);
+            return isGrounded;
+        }
+    }
+}

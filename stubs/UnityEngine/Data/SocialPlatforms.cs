@@ -1,0 +1,9 @@
+// Stand-in for Unity's UnityEngine.SocialPlatforms namespace (engine not available here): src only imports it.
+namespace UnityEngine.SocialPlatforms
+{
+    public interface ILocalUser
+    {
+        string userName { get; }
+        bool authenticated { get; }
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for Unity's XRSettings (engine not available here): VR on at start, as a VR build; no device is loaded.
+namespace UnityEngine.XR
+{
+    public static class XRSettings
+    {
+        public static bool enabled { get; set; } = true;
+        public static string loadedDeviceName { get; private set; } = "";
+        public static void LoadDeviceByName(string deviceName) { loadedDeviceName = deviceName ?? ""; }
+    }
+}
