@@ -113,11 +113,38 @@ namespace UnityEngine
                 return n;
             }
             if (!DeepCopied(t) || (t.IsValueType && t.Assembly == engine) || depth > 10) return v;
-            object copy = t.IsValueType ? RuntimeHelpers.GetObjectValue(v)
-                : t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
+            object copy = t.IsValueType ? RuntimeHelpers.GetObjectValue(v) : New(t);
             CopyFields(v, copy, t, map, depth + 1);
             return copy;
+        }
+
+        // Like Unity, a type without a parameterless constructor is made without one (base constructors still run).
+        internal static object New(Type t)
+        {
+            const BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            if (t.GetConstructor(any, null, Type.EmptyTypes, null) != null) return Activator.CreateInstance(t, true);
+            object o = RuntimeHelpers.GetUninitializedObject(t);
+            Type b = t.BaseType;
+            while (b.GetConstructor(any, null, Type.EmptyTypes, null) == null) b = b.BaseType;
+            b.GetConstructor(any, null, Type.EmptyTypes, null).Invoke(o, null);
+            return o;
+        }
+
+        // Unity's serializer never leaves a serialized field null: strings "", arrays and lists empty, [Serializable] objects made.
+        internal static object Defaults(object o, Type type, int depth)
+        {
+            for (Type k = type; k != null && k.Assembly != engine && k != typeof(object); k = k.BaseType)
+                foreach (FieldInfo f in k.GetFields(Fields))
+                {
+                    Type ft = f.FieldType;
+                    if (f.IsNotSerialized || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))
+                        || ft.IsValueType || f.GetValue(o) != null || typeof(Object).IsAssignableFrom(ft) || typeof(Delegate).IsAssignableFrom(ft)) continue;
+                    if (ft == typeof(string)) f.SetValue(o, "");
+                    else if (ft.IsArray && Serialized(ft)) f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && Serialized(ft)) f.SetValue(o, Activator.CreateInstance(ft));
+                    else if (DeepCopied(ft) && depth < 7) f.SetValue(o, Defaults(New(ft), ft, depth + 1));
+                }
+            return o;
         }
     }
 }

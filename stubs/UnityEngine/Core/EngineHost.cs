@@ -95,6 +95,7 @@ namespace UnityEngine
             QuitRequested = quitSent = false;
             SceneBuilder = null;
             Debug.Logs.Clear();
+            Input.Clear(); UnityEngine.AI.NavMesh.ClearAreas(); MediaHost.Reset();
         }
 
         // ---- object registry ----
@@ -108,7 +109,7 @@ namespace UnityEngine
         {
             GameObject before = constructingFor;
             constructingFor = go;
-            try { return (Component)Activator.CreateInstance(t, true); }
+            try { return (Component)Cloner.Defaults(Cloner.New(t), t, 0); }
             finally { constructingFor = before; }
         }
 
