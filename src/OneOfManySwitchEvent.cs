@@ -62,6 +62,7 @@ public class OneOfManySwitchEvent : MonoBehaviour
         // Every index other than correctIndex fires OnFail.
         if (correctIndex == currentIndex)
         {
+            locked = lockOnCorrect;
             events.OnPush.Invoke();
         }
         else

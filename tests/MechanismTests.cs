@@ -100,6 +100,7 @@ public class MechanismTests : RoomPieceTest
         {
             for (int i = 0; i < 3; i++) looks[i] = new GameObject("Button" + i).AddComponent<MeshRenderer>();
             o.correctIndex = 1;
+            o.lockOnCorrect = true;
             o.originalMaterial = plain;
             o.switchRenderers = looks;
         });
@@ -124,6 +125,7 @@ public class MechanismTests : RoomPieceTest
         one.SetTrue(0);        // pressing the same one again: nothing
         looks[1].sharedMaterial = lit;
         one.SetTrue(1);
+        one.SetTrue(2);        // locked once right: nothing
         Assert.Equal(new[] { "dial+", "dial-", "row+", "row-", "one-", "one+" }, log);
         Assert.Same(plain, looks[0].sharedMaterial);
         Assert.Same(lit, looks[1].sharedMaterial);
