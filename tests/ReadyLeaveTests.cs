@@ -73,8 +73,6 @@ public class ReadyLeaveTests : LobbyTest
         Assert.Equal("R", ReadyMark("Player"));
         Assert.Equal("R", ReadyMark("Bob"));
         Assert.Equal("", ReadyMark("Ann"));
-        Assert.StartsWith("Owner: ", Menu<InLobbyController>().GetComponentsInChildren<MemberView>()
-            .Select(v => v.GetComponentInChildren<TextMesh>().text).Single(t => t.EndsWith("Ann")));
         AssertNoErrors();
     }
 

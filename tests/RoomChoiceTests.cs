@@ -68,10 +68,15 @@ public class RoomChoiceTests : LobbyTest
         StartLobby();
         var (owner, lobby) = JoinRemoteLobby(2);
         Assert.True(Shown(Rooms.RoomDetails[0]));
+        SteamStandIn.MarkDlcOwned(new AppId_t(1001));
+        Seconds(1);
+        Menu<InLobbyController>().readyButton();
+        Assert.Equal("t", SteamMatchmaking.GetLobbyMemberData(lobby, Me, "ready"));
 
         owner.SetLobbyData(lobby, "level", "4");
         Frames(2);
         Assert.True(Shown(Rooms.RoomDetails[2]));
+        Assert.Equal("f", SteamMatchmaking.GetLobbyMemberData(lobby, Me, "ready")); // a new room clears ready
         Assert.False(Shown(Rooms.RoomDetails[0]));
 
         // A member's own pick is ignored, locally and in the lobby.
