@@ -40,12 +40,9 @@ public static class LobbyScene
             cam.tag = "MainCamera";
             Prefab("Hand", cam).AddComponent<handFinder>();
         }
-        if (!local)
-        {
-            GameObject label = Prefab("Name", root);
-            label.AddComponent<playerName>();
-            label.AddComponent<TextMesh>();
-        }
+        GameObject label = Prefab("Name", root);
+        label.AddComponent<playerName>();
+        label.AddComponent<TextMesh>();
         return root;
     }
 

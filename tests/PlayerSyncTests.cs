@@ -51,7 +51,7 @@ public class PlayerSyncTests : LobbyTest
         playerWrapper ann = Avatar(owner), vr = Avatar(bob);
         Assert.False(ann.getIsVR());
         Assert.True(vr.getIsVR());
-        Assert.Equal("Ann", PlayerManager.S.GetMemberName(owner.Id.m_SteamID));
+        Assert.Equal("Ann", ann.GetComponentInChildren<playerName>().GetComponent<TextMesh>().text);
         Assert.Equal("Bob", vr.GetComponentInChildren<playerName>().GetComponent<TextMesh>().text);
 
         owner.SendP2P(Me, Pose(4, 0, 5, 10, 90));
