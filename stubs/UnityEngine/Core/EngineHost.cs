@@ -180,7 +180,7 @@ namespace UnityEngine
 
         static void Refresh(Component c, bool active)
         {
-            if (!(c is MonoBehaviour mb) || c.destroyed) return;
+            if (!(c is Behaviour mb) || c.destroyed) return;
             if (active && !c.awoken)
             {
                 c.awoken = true;
