@@ -29,8 +29,7 @@ public class HintTests : RoomTest
         Assert.Equal(1, shown);
         Assert.Equal(new byte[] { 0, 1, 0, 0, 0 }, Assert.Single(Sent(10)));
         Text text = Spawn<hintGetter>("HintPanel", h => h.hintText = new GameObject("HintText").AddComponent<Text>()).hintText;
-        Assert.StartsWith("The second room.\nNext Hint", text.text);
-        Assert.Contains("30", text.text);
+        Assert.Equal("The second room.\nNext Hint: 30 seconds", text.text);
 
         button.Use();
         Seconds(29);

@@ -69,14 +69,14 @@ public class LanguageTests : GameTest
         StartLobby();
         var buttons = Object.FindObjectOfType<LanguageController>();
         TextMesh name = buttons.GetComponent<TextMesh>();
-        Assert.Equal(("Deutsch", "Nächster Hinweis"), (name.text, Loc.GetLocalizedValue("Room.Hints.NextHint")));
+        Assert.Equal(("Deutsch", "Nächster Hinweis: "), (name.text, Loc.GetLocalizedValue("Room.Hints.NextHint")));
 
         buttons.Next();
         Assert.Equal(("Deutsch", 1), (name.text, PlayerPrefs.GetInt("Lang")));
         buttons.Prev();
         buttons.Prev();
         Assert.Equal(("English", 0), (name.text, PlayerPrefs.GetInt("Lang")));
-        Assert.Equal("Next Hint", Loc.GetLocalizedValue("Room.Hints.NextHint"));
+        Assert.Equal("Next Hint: ", Loc.GetLocalizedValue("Room.Hints.NextHint"));
         AssertNoErrors();
     }
 

@@ -17,7 +17,7 @@ public class StartupTests : GameTest
         Assert.True(SteamStandIn.Running);
         Assert.False(Net.isVR);
         Assert.Same(Net.dlcIDsNoVR, Net.dlcIDs);
-        Assert.Equal("Next Hint", LocalizationManager.instance.GetLocalizedValue("Room.Hints.NextHint"));
+        Assert.Equal("Next Hint: ", LocalizationManager.instance.GetLocalizedValue("Room.Hints.NextHint"));
         Assert.True(LocalizationManager.instance.buttons.activeSelf);
 
         // Back in scene 0 the creators find the surviving managers and make no second copy.
