@@ -122,7 +122,7 @@ public class OptionsMenu : MonoBehaviour, InteractMenuObject
                 // Copy of i for the lambdas; capturing i itself would give them the final loop
                 // value.
                 int temp = i;
-                be = button.GetComponentInChildren<ButtonEvent>();
+                be = button.GetComponentInChildren<ButtonEvent>(true);
                 // Buttons with no inspector listeners get select-and-use, while buttons already
                 // wired in the inspector only get selected.
                 if (button.onClick.GetPersistentEventCount() == 0)

@@ -1,0 +1,240 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Builds menus the way the scene's prefabs hold them.</summary>
+static class MenuRig
+{
+    public static GameObject Prefab(string name, GameObject parent = null)
+    {
+        GameObject go = EngineHost.CreatePrefab(name);
+        if (parent != null) go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    public static Text Label(GameObject parent) => Prefab("Label", parent).AddComponent<Text>();
+
+    /// <summary>An entry prefab with a label (and a Button with a ButtonEvent for top-level entries).</summary>
+    public static GameObject Entry<T>(string name, bool topLevel = false, Action<T> setup = null) where T : Component
+    {
+        GameObject p = Prefab(name);
+        p.AddComponent<RectTransform>();
+        Text label = Label(p);
+        if (topLevel) { p.AddComponent<Button>(); p.AddComponent<ButtonEvent>(); }
+        T c = p.AddComponent<T>();
+        if (c is OptionsSlider s) s.nameText = s.valueText = label;
+        setup?.Invoke(c);
+        return p;
+    }
+
+    public static GameObject Group(params GameObject[] options) =>
+        Entry<TopLevelMenuItem>("Group", false, g => { g.config.menuPrefabs = options; g.config.spacing = 100; });
+
+    public static void Sounds(GameObject go)
+    {
+        GameObject Sound(string n)
+        {
+            GameObject p = Prefab(n + "Sound");
+            p.AddComponent<DigitSoundManager>().SoundsToChoose = new[] { AudioClip.Create(n, 44100, 1, 44100, false) };
+            return p;
+        }
+        OptionsSoundManager osm = go.AddComponent<OptionsSoundManager>();
+        osm.LeftPrefab = Sound("Left"); osm.RightPrefab = Sound("Right"); osm.UpPrefab = Sound("Up");
+        osm.DownPrefab = Sound("Down"); osm.UsePrefab = Sound("Use"); osm.UnusePrefab = Sound("Unuse");
+    }
+
+    public static bool Playing(string sound) => UnityEngine.Object.FindObjectsOfType<DigitSoundManager>()
+        .Any(d => d.GetComponent<AudioSource>().clip?.name == sound && d.GetComponent<AudioSource>().isPlaying);
+
+    /// <summary>The options menu (hidden, as it wakes) on a canvas.</summary>
+    public static OptionsMenu Build(params GameObject[] entries)
+    {
+        GameObject box = Prefab("WarningBox");
+        box.AddComponent<RectTransform>();
+        WarningBox wb = box.AddComponent<WarningBox>();
+        foreach (string n in new[] { "OK", "Cancel" })
+        {
+            GameObject b = Prefab(n, box);
+            b.AddComponent<ButtonEvent>();
+            Label(b);
+            if (n == "OK") wb.okButton = b.AddComponent<Button>(); else wb.cancelButton = b.AddComponent<Button>();
+        }
+        GameObject canvas = new GameObject("Canvas");
+        canvas.AddComponent<CanvasScaler>();
+        return LobbyScene.Spawn<OptionsMenu>("OptionsMenu", m =>
+        {
+            m.transform.SetParent(canvas.transform, false);
+            Sounds(m.gameObject);
+            m.config.menuPrefabs = entries;
+            m.warningBoxPrefab = box;
+        });
+    }
+}
+
+public class MenuTests : GameTest
+{
+    static Text LabelOf(Component c) => c.GetComponentInChildren<Text>();
+
+    static (OptionsMenu menu, TopLevelMenuItem group, LeaveButton leave, ExitButton exit) OpenMenu()
+    {
+        GameObject blur = MenuRig.Entry<MotionBlurButton>("MotionBlur"), fps = MenuRig.Entry<FPSSlider>("FPS", false, s => s.maxValue = 3);
+        OptionsMenu menu = MenuRig.Build(MenuRig.Group(blur, fps), MenuRig.Entry<LeaveButton>("Leave", true), MenuRig.Entry<ExitButton>("Exit", true));
+        menu.gameObject.SetActive(true);
+        Frames();
+        return (menu, menu.GetComponentInChildren<TopLevelMenuItem>(), menu.GetComponentInChildren<LeaveButton>(), menu.GetComponentInChildren<ExitButton>());
+    }
+
+    static void JoinRemoteLobby()
+    {
+        var (_, lobby) = RemoteLobby("Ann");
+        Net.JoinLobby(lobby.m_SteamID);
+        Frames(3);
+        Assert.True(Net.GetInLobby());
+    }
+
+    [Fact]
+    public void MenuNavigatesGroupsAndLeavesThroughTheWarningBox()
+    {
+        StartLobby();
+        JoinRemoteLobby();
+        var (menu, group, leave, exit) = OpenMenu();
+        Assert.True(group.gameObject.activeSelf && leave.gameObject.activeSelf && exit.gameObject.activeSelf);
+        Assert.True(MenuRig.Playing("Use"));
+
+        menu.Up(); // wraps to the last entry
+        Assert.Equal(Color.yellow, LabelOf(exit).color);
+        Assert.True(MenuRig.Playing("Up"));
+        menu.Down();
+        Assert.Equal(Color.yellow, LabelOf(group).color);
+        Assert.Equal(Color.white, LabelOf(exit).color);
+
+        menu.Use(); // opens the group on its first option
+        MotionBlurButton blur = group.GetComponentInChildren<MotionBlurButton>();
+        Assert.True(blur.gameObject.activeSelf);
+        menu.Use();
+        Assert.Equal("Motion Blur OFF", LabelOf(blur).text);
+        Assert.Equal(0, PlayerPrefs.GetInt("motionBlur"));
+        menu.Unuse(); // closes the group, which stays selected
+        Assert.False(group.Beingused());
+        Assert.False(blur.gameObject.activeSelf);
+
+        menu.Down();
+        menu.Use(); // Leave asks first
+        WarningBox box = menu.GetComponentInChildren<WarningBox>();
+        Assert.True(box.Beingused());
+        menu.Right();
+        menu.Use(); // Cancel
+        Assert.False(box.Beingused());
+        Assert.True(Net.GetInLobby());
+
+        leave.GetComponent<ButtonEvent>().sendClick(); // a laser click selects and uses it
+        Assert.True(box.Beingused());
+        box.okButton.GetComponent<ButtonEvent>().sendClick();
+        Assert.False(box.Beingused());
+        Assert.False(Net.GetInLobby());
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void ExitAsksAndQuitsOnlyOnConfirm()
+    {
+        StartLobby();
+        var (menu, group, _, exit) = OpenMenu();
+        menu.Up();
+        menu.Use();
+        WarningBox box = menu.GetComponentInChildren<WarningBox>();
+        Assert.True(box.Beingused());
+        menu.Down(); // the warning box ignores up and down and keeps the focus
+        menu.Setanduse(0); // and clicks on other entries
+        Assert.False(group.Beingused());
+        menu.Unuse(); // back is Cancel
+        Assert.False(box.Beingused());
+        Assert.False(EngineHost.QuitRequested);
+
+        menu.Use();
+        menu.Use(); // OK
+        Assert.True(EngineHost.QuitRequested);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void DesktopMenuBackOutsideAGroupKeepsItOpenButVRClosesIt()
+    {
+        StartLobby();
+        var (menu, _, _, _) = OpenMenu();
+        menu.Unuse();
+        Assert.True(menu.gameObject.activeSelf);
+        Net.isVR = true;
+        menu.Unuse();
+        Assert.False(menu.gameObject.activeSelf);
+        Assert.True(MenuRig.Playing("Unuse"));
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void SubMenuTreeIsDrivenByTheController()
+    {
+        StartLobby();
+        JoinRemoteLobby();
+        Spawn<OptionsManager>("Options", o => { o.masterMixer = new AudioMixer(); o.musicMixer = new AudioMixer(); o.voiceMixer = new AudioMixer(); });
+        OptionsMenuController ctrl = null;
+        OptionsChoice Choice(GameObject parent, string name, Action<OptionsChoice> setup)
+        {
+            GameObject go = new GameObject(name);
+            go.transform.SetParent(parent.transform, false);
+            new GameObject("Label").AddComponent<Text>().transform.SetParent(go.transform, false);
+            OptionsChoice c = go.AddComponent<OptionsChoice>();
+            setup(c);
+            return c;
+        }
+        Slider NewSlider(float value, Action<Slider> onChange)
+        {
+            Slider s = new GameObject("Slider").AddComponent<Slider>();
+            s.maxValue = 10; s.wholeNumbers = true; s.value = value;
+            s.onValueChanged.AddPersistentListener(_ => onChange(s));
+            return s;
+        }
+        GameObject root = new GameObject("DesktopMenu");
+        root.SetActive(false);
+        OptionsSubMenu graphics = root.AddComponent<OptionsSubMenu>();
+        OptionsSubMenu head = new GameObject("Head").AddComponent<OptionsSubMenu>();
+        head.transform.SetParent(root.transform, false);
+        OptionsChoice quality = Choice(root, "Quality", c => { c.isSlider = true; c.slider = NewSlider(1, s => ctrl.OnQualityChange(s)); });
+        graphics.myChoices = new[] { quality };
+        OptionsChoice volume = Choice(root, "Volume", c => { c.isSlider = true; c.slider = NewSlider(10, s => ctrl.OnMasterChange(s)); });
+        OptionsChoice sub = Choice(root, "Graphics", c => { c.isSubMenu = true; c.subMenu = graphics; });
+        OptionsChoice leave = Choice(root, "Leave", c =>
+        {
+            c.isButton = true;
+            c.button = new GameObject("LeaveButton").AddComponent<Button>();
+            c.button.onClick.AddPersistentListener(() => ctrl.OnLeaveButton());
+        });
+        head.isHead = true;
+        head.myChoices = new[] { volume, sub, leave };
+        MenuRig.Sounds(head.gameObject);
+        ctrl = head.gameObject.AddComponent<OptionsMenuController>();
+        root.SetActive(true);
+        Frames();
+        Assert.Equal(Color.green, LabelOf(volume).color);
+
+        ctrl.leftSelection(); // 9 of 10 steps
+        Assert.Equal(90f, OptionsManager.instance.getMaster(), 3);
+        ctrl.downSelection();
+        ctrl.useSelection(); // into Graphics
+        ctrl.rightSelection();
+        Assert.Equal(2, QualitySettings.GetQualityLevel());
+        Assert.False(ctrl.unUseSelection()); // out of Graphics: the menu stays
+        Assert.True(ctrl.unUseSelection()); // nothing left to close
+        ctrl.rightSelection(); // Graphics is no slider
+        Assert.Equal(2, QualitySettings.GetQualityLevel());
+
+        ctrl.setandUseSelection(leave); // a click on the entry
+        Assert.Equal(Color.green, LabelOf(leave).color);
+        ctrl.useSelection();
+        Assert.False(Net.GetInLobby());
+        AssertNoErrors();
+    }
+}
