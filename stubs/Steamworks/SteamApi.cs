@@ -266,12 +266,6 @@ namespace Steamworks
             return true;
         }
 
-        public static bool GetAchievement(string name, out bool achieved)
-        {
-            achieved = SteamStandIn.AchievementsSet.Contains(name);
-            return SteamStandIn.StatsLoaded;
-        }
-
         /// Stores what was set; each newly stored achievement also raises UserAchievementStored_t.
         public static bool StoreStats()
         {

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 
 namespace Steamworks
 {
@@ -92,8 +91,6 @@ namespace Steamworks
             SteamStandIn.DataUpdate(lobby, Id);
             return true;
         }
-
-        public bool SendChat(CSteamID id, string message) { return SendChat(id, Encoding.UTF8.GetBytes(message)); }
 
         public bool SendChat(CSteamID id, byte[] message)
         {

@@ -14,7 +14,6 @@ namespace Steamworks
         public bool IsValid() { return m_SteamID != 0; }
 
         public static explicit operator CSteamID(ulong id) { return new CSteamID(id); }
-        public static explicit operator ulong(CSteamID id) { return id.m_SteamID; }
         public static bool operator ==(CSteamID a, CSteamID b) { return a.m_SteamID == b.m_SteamID; }
         public static bool operator !=(CSteamID a, CSteamID b) { return a.m_SteamID != b.m_SteamID; }
         public bool Equals(CSteamID other) { return m_SteamID == other.m_SteamID; }
@@ -37,7 +36,7 @@ namespace Steamworks
     }
 
     public enum EResult { k_EResultOK = 1, k_EResultFail = 2 }
-    public enum ELobbyType { k_ELobbyTypePrivate = 0, k_ELobbyTypeFriendsOnly = 1, k_ELobbyTypePublic = 2, k_ELobbyTypeInvisible = 3 }
+    public enum ELobbyType { k_ELobbyTypePublic = 2 }
     public enum EP2PSend { k_EP2PSendUnreliable = 0, k_EP2PSendReliable = 2 }
     public enum EChatEntryType { k_EChatEntryTypeInvalid = 0, k_EChatEntryTypeChatMsg = 1 }
     public enum EChatMemberStateChange { k_EChatMemberStateChangeEntered = 1, k_EChatMemberStateChangeLeft = 2 }
@@ -59,7 +58,7 @@ namespace Steamworks
         public uint m_rgfChatMemberStateChange;
     }
     public struct LobbyChatMsg_t { public ulong m_ulSteamIDLobby; public ulong m_ulSteamIDUser; public byte m_eChatEntryType; public uint m_iChatID; }
-    public struct LobbyKicked_t { public ulong m_ulSteamIDLobby; public ulong m_ulSteamIDAdmin; }
+    public struct LobbyKicked_t { }
     public struct GameLobbyJoinRequested_t { public CSteamID m_steamIDLobby; public CSteamID m_steamIDFriend; }
     public struct P2PSessionRequest_t { public CSteamID m_steamIDRemote; }
     public struct P2PSessionConnectFail_t { public CSteamID m_steamIDRemote; public byte m_eP2PSessionError; }

@@ -1,12 +1,11 @@
-// Stand-in for VRTK's controller events (library not available here): the events src/ subscribes to,
-// each raised by a public On<Event>(args) method the host calls; the button state bools follow them.
+// Stand-in for VRTK's controller events (library not available here): the events src/ subscribes to; those
+// the host drives are raised by a public On<Event>(args) method it calls; the button state bools follow them.
 using UnityEngine;
 
 namespace VRTK
 {
     public struct ControllerInteractionEventArgs
     {
-        public uint controllerIndex;
         public float buttonPressure;
         public Vector2 touchpadAxis;
         public float touchpadAngle;
@@ -26,9 +25,8 @@ namespace VRTK
         public event ControllerInteractionEventHandler ButtonTwoReleased, ButtonTwoTouchStart, ButtonTwoTouchEnd, ControllerEnabled;
         public event ControllerInteractionEventHandler ControllerDisabled, ControllerIndexChanged;
 
-        public bool triggerPressed, triggerTouched, triggerHairlinePressed, triggerClicked, gripPressed;
-        public bool gripTouched, gripHairlinePressed, gripClicked, touchpadPressed, touchpadTouched;
-        public bool buttonOnePressed, buttonOneTouched, buttonTwoPressed, buttonTwoTouched, controllerEnabled;
+        public bool triggerPressed, touchpadPressed, touchpadTouched;
+        public bool buttonOnePressed, buttonTwoPressed, controllerEnabled;
 
         Vector2 touchpadAxis;
 
@@ -50,37 +48,12 @@ namespace VRTK
 
         public virtual void OnTriggerPressed(ControllerInteractionEventArgs e) { triggerPressed = true; TriggerPressed?.Invoke(this, e); }
         public virtual void OnTriggerReleased(ControllerInteractionEventArgs e) { triggerPressed = false; TriggerReleased?.Invoke(this, e); }
-        public virtual void OnTriggerTouchStart(ControllerInteractionEventArgs e) { triggerTouched = true; TriggerTouchStart?.Invoke(this, e); }
-        public virtual void OnTriggerTouchEnd(ControllerInteractionEventArgs e) { triggerTouched = false; TriggerTouchEnd?.Invoke(this, e); }
-        public virtual void OnTriggerHairlineStart(ControllerInteractionEventArgs e) { triggerHairlinePressed = true; TriggerHairlineStart?.Invoke(this, e); }
-        public virtual void OnTriggerHairlineEnd(ControllerInteractionEventArgs e) { triggerHairlinePressed = false; TriggerHairlineEnd?.Invoke(this, e); }
-        public virtual void OnTriggerClicked(ControllerInteractionEventArgs e) { triggerClicked = true; TriggerClicked?.Invoke(this, e); }
-        public virtual void OnTriggerUnclicked(ControllerInteractionEventArgs e) { triggerClicked = false; TriggerUnclicked?.Invoke(this, e); }
-        public virtual void OnTriggerAxisChanged(ControllerInteractionEventArgs e) { TriggerAxisChanged?.Invoke(this, e); }
-        public virtual void OnGripPressed(ControllerInteractionEventArgs e) { gripPressed = true; GripPressed?.Invoke(this, e); }
-        public virtual void OnGripReleased(ControllerInteractionEventArgs e) { gripPressed = false; GripReleased?.Invoke(this, e); }
-        public virtual void OnGripTouchStart(ControllerInteractionEventArgs e) { gripTouched = true; GripTouchStart?.Invoke(this, e); }
-        public virtual void OnGripTouchEnd(ControllerInteractionEventArgs e) { gripTouched = false; GripTouchEnd?.Invoke(this, e); }
-        public virtual void OnGripHairlineStart(ControllerInteractionEventArgs e) { gripHairlinePressed = true; GripHairlineStart?.Invoke(this, e); }
-        public virtual void OnGripHairlineEnd(ControllerInteractionEventArgs e) { gripHairlinePressed = false; GripHairlineEnd?.Invoke(this, e); }
-        public virtual void OnGripClicked(ControllerInteractionEventArgs e) { gripClicked = true; GripClicked?.Invoke(this, e); }
-        public virtual void OnGripUnclicked(ControllerInteractionEventArgs e) { gripClicked = false; GripUnclicked?.Invoke(this, e); }
-        public virtual void OnGripAxisChanged(ControllerInteractionEventArgs e) { GripAxisChanged?.Invoke(this, e); }
         public virtual void OnTouchpadPressed(ControllerInteractionEventArgs e) { touchpadPressed = true; TouchpadPressed?.Invoke(this, e); }
-        public virtual void OnTouchpadReleased(ControllerInteractionEventArgs e) { touchpadPressed = false; TouchpadReleased?.Invoke(this, e); }
         public virtual void OnTouchpadTouchStart(ControllerInteractionEventArgs e) { touchpadTouched = true; TouchpadTouchStart?.Invoke(this, e); }
         public virtual void OnTouchpadTouchEnd(ControllerInteractionEventArgs e) { touchpadTouched = false; TouchpadTouchEnd?.Invoke(this, e); }
         public virtual void OnTouchpadAxisChanged(ControllerInteractionEventArgs e) { TouchpadAxisChanged?.Invoke(this, e); }
         public virtual void OnButtonOnePressed(ControllerInteractionEventArgs e) { buttonOnePressed = true; ButtonOnePressed?.Invoke(this, e); }
-        public virtual void OnButtonOneReleased(ControllerInteractionEventArgs e) { buttonOnePressed = false; ButtonOneReleased?.Invoke(this, e); }
-        public virtual void OnButtonOneTouchStart(ControllerInteractionEventArgs e) { buttonOneTouched = true; ButtonOneTouchStart?.Invoke(this, e); }
-        public virtual void OnButtonOneTouchEnd(ControllerInteractionEventArgs e) { buttonOneTouched = false; ButtonOneTouchEnd?.Invoke(this, e); }
         public virtual void OnButtonTwoPressed(ControllerInteractionEventArgs e) { buttonTwoPressed = true; ButtonTwoPressed?.Invoke(this, e); }
-        public virtual void OnButtonTwoReleased(ControllerInteractionEventArgs e) { buttonTwoPressed = false; ButtonTwoReleased?.Invoke(this, e); }
-        public virtual void OnButtonTwoTouchStart(ControllerInteractionEventArgs e) { buttonTwoTouched = true; ButtonTwoTouchStart?.Invoke(this, e); }
-        public virtual void OnButtonTwoTouchEnd(ControllerInteractionEventArgs e) { buttonTwoTouched = false; ButtonTwoTouchEnd?.Invoke(this, e); }
         public virtual void OnControllerEnabled(ControllerInteractionEventArgs e) { controllerEnabled = true; ControllerEnabled?.Invoke(this, e); }
-        public virtual void OnControllerDisabled(ControllerInteractionEventArgs e) { controllerEnabled = false; ControllerDisabled?.Invoke(this, e); }
-        public virtual void OnControllerIndexChanged(ControllerInteractionEventArgs e) { ControllerIndexChanged?.Invoke(this, e); }
     }
 }

@@ -58,11 +58,7 @@ namespace VRTK
 
         public virtual void forceReset(bool networked = false) { ForceStopInteracting(); }
 
-        public bool IsTouched() { touching.RemoveAll(t => t == null); return touching.Count > 0; }
         public bool IsGrabbed() { return grabbing != null || noVRHolder != null; }
-        public bool IsUsing() { return usingBy != null; }
-        public bool IsHighlighted() { return highlighted; }
-        public GameObject GetGrabbingObject() { return grabbing != null ? grabbing.gameObject : noVRHolder; }
 
         // Drops every controller touching, grabbing or using this object.
         public void ForceStopInteracting()

@@ -33,7 +33,6 @@ namespace VRTK
         public void Fade(Color color, float duration) { fadeColor = color; Begin(1f, duration); }
         public void Unfade(float duration) { Begin(0f, duration); }
         public bool IsTransitioning() { return duration > 0f && Time.time < startTime + duration; }
-        public bool IsFaded() { return toAlpha >= 1f && !IsTransitioning(); }
 
         void Begin(float target, float d)
         {

@@ -26,7 +26,6 @@ namespace UnityEngine
             AttachNew(typeof(Transform));
         }
 
-        public GameObject gameObject => this;
         public Transform transform => (Transform)components[0];
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
@@ -56,8 +55,7 @@ namespace UnityEngine
             if (typeof(Transform).IsAssignableFrom(type))
                 return type == typeof(RectTransform) && !(transform is RectTransform) ? transform.ReplaceWithRect() : transform;
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type req in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-                    if (req != null && !req.IsAbstract && GetComponent(req) == null) AddComponent(req);
+                if (!r.m_Type0.IsAbstract && GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
             Component c = AttachNew(type);
             EngineHost.Refresh(c);
             return c;
@@ -65,13 +63,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => components.Find(c => c is T) is T t ? t : default;
         public Component GetComponent(Type type) => components.Find(type.IsInstanceOfType);
-        public Component GetComponent(string type) => components.Find(c => c.GetType().Name == type);
-        public T[] GetComponents<T>()
-        {
-            var r = new List<T>();
-            foreach (Component c in components) if (c is T t) r.Add(t);
-            return r.ToArray();
-        }
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive)
@@ -99,10 +90,7 @@ namespace UnityEngine
             return default;
         }
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        public void SendMessage(string methodName, object value)
         {
             if (destroyed || !activeInHierarchy) return;
             bool received = false;
@@ -114,14 +102,10 @@ namespace UnityEngine
                 received = true;
                 EngineHost.Call(c, m, m.GetParameters().Length == 1 ? new[] { value } : null);
             }
-            if (!received && options == SendMessageOptions.RequireReceiver)
+            if (!received)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
-        public static GameObject Find(string name) => EngineHost.SceneObjects().Find(g => g.activeInHierarchy && g.name == name);
         public static GameObject FindGameObjectWithTag(string tag) => EngineHost.SceneObjects().Find(g => g.activeInHierarchy && g.tag == tag);
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) =>
-            EngineHost.SceneObjects().FindAll(g => g.activeInHierarchy && g.tag == tag).ToArray();
     }
 }

@@ -40,7 +40,6 @@ namespace UnityEngine
             if (!IsNull(obj)) EngineHost.ScheduleDestroy(obj, t);
         }
         public static void DestroyImmediate(Object obj) => EngineHost.DestroyNow(obj);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => EngineHost.DestroyNow(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -56,12 +55,6 @@ namespace UnityEngine
             Instantiate(original, position, rotation, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
             (T)Cloner.Instantiate(original, parent, true, (position, rotation));
-        public static Object Instantiate(Object original) => Instantiate<Object>(original);
-        public static Object Instantiate(Object original, Transform parent) => Instantiate<Object>(original, parent);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) =>
-            Instantiate<Object>(original, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) =>
-            Instantiate<Object>(original, position, rotation, parent);
 
         public static Object FindObjectOfType(Type type)
         {

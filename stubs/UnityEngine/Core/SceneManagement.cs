@@ -4,7 +4,7 @@ using System;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {
@@ -21,19 +21,11 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() => new Scene { buildIndex = active };
 
         public static void LoadScene(int sceneBuildIndex) => Load(sceneBuildIndex);
-        public static void LoadScene(string sceneName) => Load(IndexOf(sceneName));
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
         {
             var op = new AsyncOperation();
             EngineHost.pendingLoads.Add((sceneBuildIndex, op));
             return op;
-        }
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(IndexOf(sceneName));
-
-        static int IndexOf(string sceneName)
-        {
-            int i = EngineHost.SceneNames == null ? -1 : Array.IndexOf(EngineHost.SceneNames, sceneName);
-            return i >= 0 ? i : int.Parse(sceneName.Substring("Scene".Length));
         }
 
         internal static void Load(int index)

@@ -34,26 +34,6 @@ namespace UnityEngine
         internal override void LocalBox(out Vector3 c, out Vector3 s) { c = center; s = size; }
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f;
-        internal override void LocalBox(out Vector3 c, out Vector3 s) { c = center; s = Vector3.one * radius * 2f; }
-    }
-
-    public class CapsuleCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f, height = 2f;
-        public int direction = 1;
-        internal override void LocalBox(out Vector3 c, out Vector3 s)
-        {
-            c = center;
-            s = Vector3.one * radius * 2f;
-            s[direction] = Math.Max(height, radius * 2f);
-        }
-    }
-
     public class Rigidbody : Component
     {
         public bool isKinematic { get; set; }
@@ -61,40 +41,16 @@ namespace UnityEngine
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
         public float mass { get; set; } = 1f;
-        public float drag { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
-
-        // Applied to velocity at once (one fixed step for continuous modes); nothing moves it.
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-            if (isKinematic) return;
-            switch (mode)
-            {
-                case ForceMode.Force: velocity += force / mass * Time.fixedDeltaTime; break;
-                case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
-                case ForceMode.Impulse: velocity += force / mass; break;
-                default: velocity += force; break;
-            }
-        }
     }
 
     public class Collision
     {
-        public Collision(Collider collider, Vector3 relativeVelocity = default)
-        {
-            this.collider = collider;
-            this.relativeVelocity = relativeVelocity;
-        }
-
         public Collider collider { get; }
-        public Vector3 relativeVelocity { get; }
         public GameObject gameObject => collider != null ? collider.gameObject : null;
-        public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     [Flags]
-    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+    public enum CollisionFlags { None = 0, Below = 4 }
 
     // Moves its transform; stands on the nearest non-trigger collider below (found with a ray), else falls freely.
     public class CharacterController : Collider
@@ -103,7 +59,6 @@ namespace UnityEngine
         public float radius = 0.5f, height = 2f, stepOffset = 0.3f;
         public Vector3 velocity { get; private set; }
         public bool isGrounded { get; private set; }
-        float fallSpeed;
 
         internal override void LocalBox(out Vector3 c, out Vector3 s)
         {
@@ -132,14 +87,6 @@ namespace UnityEngine
             transform.position = to;
             velocity = Time.deltaTime > 0f ? (to - from) / Time.deltaTime : Vector3.zero;
             return isGrounded ? CollisionFlags.Below : CollisionFlags.None;
-        }
-
-        // Speed in units per second on x/z; gravity builds up while not grounded.
-        public bool SimpleMove(Vector3 speed)
-        {
-            fallSpeed = isGrounded ? 0f : fallSpeed + Physics.gravity.y * Time.deltaTime;
-            Move(new Vector3(speed.x, fallSpeed, speed.z) * Time.deltaTime);
-            return isGrounded;
         }
     }
 }

@@ -1,5 +1,4 @@
 // Stand-in for Unity's JsonUtility (engine not available here): System.Text.Json over public fields only.
-using System;
 using System.Reflection;
 using System.Text.Json;
 using System.Text.Json.Serialization.Metadata;
@@ -8,9 +7,9 @@ namespace UnityEngine
 {
     public static class JsonUtility
     {
-        static readonly JsonSerializerOptions plain = Make(false), pretty = Make(true);
+        static readonly JsonSerializerOptions plain = Make();
 
-        static JsonSerializerOptions Make(bool indented)
+        static JsonSerializerOptions Make()
         {
             var resolver = new DefaultJsonTypeInfoResolver();
             resolver.Modifiers.Add(ti =>
@@ -19,26 +18,10 @@ namespace UnityEngine
                 for (int i = ti.Properties.Count - 1; i >= 0; i--)
                     if (!(ti.Properties[i].AttributeProvider is FieldInfo)) ti.Properties.RemoveAt(i);
             });
-            return new JsonSerializerOptions { IncludeFields = true, WriteIndented = indented, TypeInfoResolver = resolver };
+            return new JsonSerializerOptions { IncludeFields = true, TypeInfoResolver = resolver };
         }
 
-        public static string ToJson(object obj, bool prettyPrint = false) =>
-            obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? pretty : plain);
-
-        public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
-
-        public static object FromJson(string json, Type type) =>
-            string.IsNullOrEmpty(json) ? null : JsonSerializer.Deserialize(json, type, plain);
-
-        // Sets only the public fields named in the JSON.
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            using JsonDocument doc = JsonDocument.Parse(json);
-            foreach (JsonProperty p in doc.RootElement.EnumerateObject())
-            {
-                FieldInfo f = objectToOverwrite.GetType().GetField(p.Name, BindingFlags.Public | BindingFlags.Instance);
-                if (f != null) f.SetValue(objectToOverwrite, p.Value.Deserialize(f.FieldType, plain));
-            }
-        }
+        public static T FromJson<T>(string json) =>
+            string.IsNullOrEmpty(json) ? default : JsonSerializer.Deserialize<T>(json, plain);
     }
 }

@@ -16,7 +16,6 @@ namespace UnityEngine.AI
 
     public static class NavMesh
     {
-        public const int AllAreas = -1;
         public static float PlaneHeight;
 
         static readonly List<string> areaNames = new List<string> { "Walkable", "Not Walkable", "Jump" };

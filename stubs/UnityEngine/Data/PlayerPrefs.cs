@@ -1,4 +1,4 @@
-// Stand-in for Unity's PlayerPrefs (engine not available here): int/float/string values kept in
+// Stand-in for Unity's PlayerPrefs (engine not available here): int values kept in
 // PlayerPrefs.json under Application.persistentDataPath, written on every change, re-read when that path changes.
 using System.Collections.Generic;
 using System.IO;
@@ -35,24 +35,16 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Remove(key); Data.ints[key] = value; Save(); }
-        public static void SetFloat(string key, float value) { Remove(key); Data.floats[key] = value; Save(); }
-        public static void SetString(string key, string value) { Remove(key); Data.strings[key] = value; Save(); }
 
         public static int GetInt(string key, int defaultValue = 0) => Data.ints.TryGetValue(key, out int v) ? v : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Data.floats.TryGetValue(key, out float v) ? v : defaultValue;
-        public static string GetString(string key, string defaultValue = "") => Data.strings.TryGetValue(key, out string v) ? v : defaultValue;
 
         public static bool HasKey(string key) => Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key);
-
-        public static void DeleteKey(string key) { if (Remove(key)) Save(); }
 
         static bool Remove(string key)
         {
             Store d = Data;
             return d.ints.Remove(key) | d.floats.Remove(key) | d.strings.Remove(key);
         }
-
-        public static void DeleteAll() { store = new Store(); loadedFrom = FilePath; Save(); }
 
         public static void Save()
         {

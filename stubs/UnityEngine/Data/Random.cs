@@ -1,4 +1,4 @@
-// Stand-in for Unity's Random (engine not available here): System.Random behind Unity's API; InitState seeds it.
+// Stand-in for Unity's Random (engine not available here): System.Random behind Unity's API.
 using System;
 
 namespace UnityEngine
@@ -6,8 +6,6 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random rng = new System.Random();
-
-        public static void InitState(int seed) { rng = new System.Random(seed); }
 
         // Max exclusive, like Unity; returns min when the range is empty.
         public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);

@@ -4,7 +4,5 @@ namespace UnityEngine.XR
     public static class XRSettings
     {
         public static bool enabled { get; set; } = true;
-        public static string loadedDeviceName { get; private set; } = "";
-        public static void LoadDeviceByName(string deviceName) { loadedDeviceName = deviceName ?? ""; }
     }
 }

@@ -20,7 +20,6 @@ namespace UnityEngine
         }
 
         public void SetBool(int id, bool value) => bools[id] = value;
-        public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
         public bool GetBool(int id) => bools.TryGetValue(id, out var b) && b;
         public bool GetBool(string name) => GetBool(StringToHash(name));
     }

@@ -5,7 +5,7 @@ using UnityEngine.Audio;
 
 namespace UnityEngine
 {
-    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+    public enum AudioRolloffMode { Logarithmic }
 
     public class AudioClip : Object
     {
@@ -47,14 +47,6 @@ namespace UnityEngine
                 int j = offsetSamples * channels + i;
                 data[i] = j < this.data.Length ? this.data[j] : 0f;
             }
-            return true;
-        }
-
-        public bool SetData(float[] data, int offsetSamples)
-        {
-            if (stream || this.data == null) return false;
-            for (int i = 0; i < data.Length && offsetSamples * channels + i < this.data.Length; i++)
-                this.data[offsetSamples * channels + i] = data[i];
             return true;
         }
     }

@@ -41,12 +41,9 @@ namespace UnityEngine
         }
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
 
         public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : default;
         public void SetColor(string name, Color value) => colors[name] = value;
-        public float GetFloat(string name) => floats.TryGetValue(name, out var f) ? f : 0f;
-        public void SetFloat(string name, float value) => floats[name] = value;
         public Vector2 GetTextureOffset(string name) => offsets.TryGetValue(name, out var o) ? o : default;
         public void SetTextureOffset(string name, Vector2 value) => offsets[name] = value;
 
@@ -90,20 +87,8 @@ namespace UnityEngine
             }
         }
 
-        public Material[] sharedMaterials { get => (Material[])m_Materials.Clone(); set => m_Materials = (Material[])value.Clone(); }
-
         // First access copies the shared material, so changes stay on this renderer.
         public Material material { get => m_Materials.Length > 0 ? Own(0) : null; set => sharedMaterial = value; }
-
-        public Material[] materials
-        {
-            get
-            {
-                for (int i = 0; i < m_Materials.Length; i++) Own(i);
-                return sharedMaterials;
-            }
-            set => sharedMaterials = value;
-        }
 
         Material Own(int i)
         {
@@ -143,7 +128,6 @@ namespace UnityEngine
     {
         public string text = "";
         public int fontSize;
-        public Color color = Color.white;
     }
 
     public class ParticleSystem : Component
@@ -328,7 +312,7 @@ namespace UnityEngine.Rendering.PostProcessing
 {
     public class PostProcessLayer : MonoBehaviour
     {
-        public enum Antialiasing { None, FastApproximateAntialiasing, SubpixelMorphologicalAntialiasing, TemporalAntialiasing }
+        public enum Antialiasing { None, SubpixelMorphologicalAntialiasing }
 
         public Antialiasing antialiasingMode = Antialiasing.None;
         public SubpixelMorphologicalAntialiasing subpixelMorphologicalAntialiasing = new SubpixelMorphologicalAntialiasing();
