@@ -7,7 +7,7 @@ public static class LobbyScene
 {
     public static GameObject NetManagerPrefab, LocalizationPrefab, NoVRPrefab, VRLocalPrefab, VROtherPrefab;
 
-    static GameObject Prefab(string name, GameObject parent = null)
+    public static GameObject Prefab(string name, GameObject parent = null)
     {
         GameObject go = EngineHost.CreatePrefab(name);
         if (parent != null) go.transform.SetParent(parent.transform, false);

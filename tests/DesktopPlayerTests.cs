@@ -5,21 +5,11 @@ using Xunit;
 
 public class DesktopPlayerTests : GameTest
 {
-    static FirstPersonController Player()
-    {
-        StartLobby();
-        return System.Array.Find(Object.FindObjectsOfType<FirstPersonController>(), f => f.isLocalPlayer);
-    }
-
     static T Target<T>(string name, Vector3 at) where T : Component => Spawn<T>(name, c =>
     {
         c.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
         c.transform.position = at;
     });
-
-    static void Press(KeyCode key) { Input.SetKey(key, true); Frames(); Input.SetKey(key, false); Frames(); }
-
-    static void Click() { Input.SetMouseButton(0, true); Frames(); Input.SetMouseButton(0, false); Frames(); }
 
     [Fact]
     public void LocalPlayerLooksWalksGrabsUsesAndReleases()

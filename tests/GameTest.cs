@@ -4,6 +4,7 @@ using System.Linq;
 using Steamworks;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
 using Xunit;
 
 /// <summary>
@@ -47,6 +48,48 @@ public abstract class GameTest : IDisposable
         Assert.DoesNotContain(UnityEngine.Debug.Logs, l => l.StartsWith("Error:"));
 
     protected static NetworkManager Net => NetworkManager.S;
+
+    protected static T Menu<T>() where T : Component =>
+        Object.FindObjectOfType<LobbyUIController>().GetComponentInChildren<T>(true);
+
+    /// <summary>The lobby scene's local desktop player.</summary>
+    protected static FirstPersonController Player()
+    {
+        StartLobby();
+        return Array.Find(Object.FindObjectsOfType<FirstPersonController>(), f => f.isLocalPlayer);
+    }
+
+    protected static void Press(KeyCode key)
+    {
+        Input.SetKey(key, true); Frames(1); Input.SetKey(key, false); Frames(1);
+    }
+
+    protected static void Click()
+    {
+        Input.SetMouseButton(0, true); Frames(1); Input.SetMouseButton(0, false); Frames(1);
+    }
+
+    protected static void Near(Vector3 expected, Vector3 actual) =>
+        Assert.True((expected - actual).magnitude < 1e-3f, expected + " != " + actual);
+
+    /// <summary>The local player creates a lobby through the menu; returns its id.</summary>
+    protected static CSteamID CreateOwnLobby()
+    {
+        Menu<LobbyListController>().createButton();
+        Frames(3);
+        SteamMatchmaking.RequestLobbyList();
+        Frames(3);
+        return SteamMatchmaking.GetLobbyByIndex(0);
+    }
+
+    /// <summary>The local player joins a lobby a remote user owns.</summary>
+    protected static (SteamStandInUser owner, CSteamID lobby) JoinRemoteLobby(int level = 2)
+    {
+        var (owner, lobby) = RemoteLobby("Ann", level);
+        Net.JoinLobby(lobby.m_SteamID);
+        Frames(3);
+        return (owner, lobby);
+    }
 
     /// <summary>A remote Steam user who owns a public lobby, with the lobby data the game writes.</summary>
     protected static (SteamStandInUser user, CSteamID lobby) RemoteLobby(string persona, int level = 2)

@@ -20,16 +20,6 @@ public abstract class RoomPieceTest : GameTest
     protected static T Put<T>(string name, Vector3 pos, System.Action<T> setup = null) where T : Component =>
         Spawn<T>(name, c => { c.transform.position = pos; c.gameObject.AddComponent<BoxCollider>(); setup?.Invoke(c); });
 
-    protected static void Press(KeyCode key)
-    {
-        Input.SetKey(key, true); Frames(1); Input.SetKey(key, false); Frames(1);
-    }
-
-    protected static void Click()
-    {
-        Input.SetMouseButton(0, true); Frames(1); Input.SetMouseButton(0, false); Frames(1);
-    }
-
     /// <summary>A VR rig (teleport root, headset camera) with a right controller that touches, uses and grabs.</summary>
     protected static VRTK_InteractTouch VrHand(Vector3 head = default)
     {
@@ -53,9 +43,6 @@ public abstract class RoomPieceTest : GameTest
         hand.GetComponent<VRTK_InteractUse>().AttemptUse();
         hand.GetComponent<VRTK_InteractUse>().AttemptStopUse();
     }
-
-    protected static void Near(Vector3 expected, Vector3 actual) =>
-        Assert.True((expected - actual).magnitude < 0.01f, expected + " != " + actual);
 }
 
 public class KeyLockTests : RoomPieceTest

@@ -7,9 +7,9 @@ using Xunit;
 
 public class LobbyTests : GameTest
 {
-    static LobbyListController List => UnityEngine.Object.FindObjectOfType<LobbyUIController>().GetComponentInChildren<LobbyListController>(true);
+    static LobbyListController List => Menu<LobbyListController>();
 
-    static InLobbyController InLobby => UnityEngine.Object.FindObjectOfType<LobbyUIController>().GetComponentInChildren<InLobbyController>(true);
+    static InLobbyController InLobby => Menu<InLobbyController>();
 
     static ulong Me => SteamStandIn.LocalUser.Id.m_SteamID;
 
@@ -24,16 +24,6 @@ public class LobbyTests : GameTest
 
     /// <summary>The P2P kick the owner's game sends: target 1 (P2PManager), type 0, kicked id.</summary>
     static bool IsKick(byte[] p, ulong id) => p.Length == 20 && BitConverter.ToInt32(p, 0) == 1 && BitConverter.ToUInt64(p, 4) == 0 && BitConverter.ToUInt64(p, 12) == id;
-
-    static CSteamID CreateOwnLobby()
-    {
-        StartLobby();
-        List.createButton();
-        Frames(3);
-        Net.RefreshList();
-        Frames(3);
-        return new CSteamID(Net.GetLobbies().Single().lobbyID);
-    }
 
     [Fact]
     public void RefreshListsJoinableLobbiesFourAtATime()
@@ -70,6 +60,7 @@ public class LobbyTests : GameTest
     [Fact]
     public void CreateButtonMakesOwnLobbyAndListsMembers()
     {
+        StartLobby();
         CSteamID lobby = CreateOwnLobby();
         Assert.True(Net.GetInLobby());
         Assert.True(Net.IsLocalOwner());
@@ -144,6 +135,7 @@ public class LobbyTests : GameTest
     [Fact]
     public void OwnerChangesSettingsInvitesAndKicks()
     {
+        StartLobby();
         CSteamID lobby = CreateOwnLobby();
         SteamStandInUser bob = SteamStandIn.AddUser("Bob");
         bob.JoinLobby(lobby);

@@ -8,19 +8,12 @@ using Xunit;
 /// <summary>Builds menus the way the scene's prefabs hold them.</summary>
 static class MenuRig
 {
-    public static GameObject Prefab(string name, GameObject parent = null)
-    {
-        GameObject go = EngineHost.CreatePrefab(name);
-        if (parent != null) go.transform.SetParent(parent.transform, false);
-        return go;
-    }
-
-    public static Text Label(GameObject parent) => Prefab("Label", parent).AddComponent<Text>();
+    public static Text Label(GameObject parent) => LobbyScene.Prefab("Label", parent).AddComponent<Text>();
 
     /// <summary>An entry prefab with a label (and a Button with a ButtonEvent for top-level entries).</summary>
     public static GameObject Entry<T>(string name, bool topLevel = false, Action<T> setup = null) where T : Component
     {
-        GameObject p = Prefab(name);
+        GameObject p = LobbyScene.Prefab(name);
         p.AddComponent<RectTransform>();
         Text label = Label(p);
         if (topLevel) { p.AddComponent<Button>(); p.AddComponent<ButtonEvent>(); }
@@ -37,7 +30,7 @@ static class MenuRig
     {
         GameObject Sound(string n)
         {
-            GameObject p = Prefab(n + "Sound");
+            GameObject p = LobbyScene.Prefab(n + "Sound");
             p.AddComponent<DigitSoundManager>().SoundsToChoose = new[] { AudioClip.Create(n, 44100, 1, 44100, false) };
             return p;
         }
@@ -52,12 +45,12 @@ static class MenuRig
     /// <summary>The options menu (hidden, as it wakes) on a canvas.</summary>
     public static OptionsMenu Build(params GameObject[] entries)
     {
-        GameObject box = Prefab("WarningBox");
+        GameObject box = LobbyScene.Prefab("WarningBox");
         box.AddComponent<RectTransform>();
         WarningBox wb = box.AddComponent<WarningBox>();
         foreach (string n in new[] { "OK", "Cancel" })
         {
-            GameObject b = Prefab(n, box);
+            GameObject b = LobbyScene.Prefab(n, box);
             b.AddComponent<ButtonEvent>();
             Label(b);
             if (n == "OK") wb.okButton = b.AddComponent<Button>(); else wb.cancelButton = b.AddComponent<Button>();
@@ -87,19 +80,12 @@ public class MenuTests : GameTest
         return (menu, menu.GetComponentInChildren<TopLevelMenuItem>(), menu.GetComponentInChildren<LeaveButton>(), menu.GetComponentInChildren<ExitButton>());
     }
 
-    static void JoinRemoteLobby()
-    {
-        var (_, lobby) = RemoteLobby("Ann");
-        Net.JoinLobby(lobby.m_SteamID);
-        Frames(3);
-        Assert.True(Net.GetInLobby());
-    }
-
     [Fact]
     public void MenuNavigatesGroupsAndLeavesThroughTheWarningBox()
     {
         StartLobby();
         JoinRemoteLobby();
+        Assert.True(Net.GetInLobby());
         var (menu, group, leave, exit) = OpenMenu();
         Assert.True(group.gameObject.activeSelf && leave.gameObject.activeSelf && exit.gameObject.activeSelf);
         Assert.True(MenuRig.Playing("Use"));
@@ -179,6 +165,7 @@ public class MenuTests : GameTest
     {
         StartLobby();
         JoinRemoteLobby();
+        Assert.True(Net.GetInLobby());
         Spawn<OptionsManager>("Options", o => { o.masterMixer = new AudioMixer(); o.musicMixer = new AudioMixer(); o.voiceMixer = new AudioMixer(); });
         OptionsMenuController ctrl = null;
         OptionsChoice Choice(GameObject parent, string name, Action<OptionsChoice> setup)

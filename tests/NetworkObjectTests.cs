@@ -16,11 +16,7 @@ public abstract class RoomTest : GameTest
     protected void OpenLobby()
     {
         StartLobby();
-        Net.CreateLobby();
-        Frames(3);
-        Net.RefreshList();
-        Frames(2);
-        Lobby = SteamMatchmaking.GetLobbyByIndex(0);
+        Lobby = CreateOwnLobby();
         Remote = SteamStandIn.AddUser("Remote");
         Remote.JoinLobby(Lobby);
         Frames(3);

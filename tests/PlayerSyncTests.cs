@@ -18,7 +18,6 @@ public class PlayerSyncTests : LobbyTest
 
     static playerWrapper Avatar(SteamStandInUser u) => PlayerManager.S.GetPlayer(u.Id.m_SteamID);
 
-    static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 1e-3f, actual.ToString());
 
     [Fact]
     public void LocalPoseIsSentEverySendRate()

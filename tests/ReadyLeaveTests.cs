@@ -6,47 +6,11 @@ using Xunit;
 
 public class ReadyLeaveTests : LobbyTest
 {
-    static GameObject P(string name, GameObject parent = null)
-    {
-        GameObject g = EngineHost.CreatePrefab(name);
-        if (parent != null) g.transform.SetParent(parent.transform, false);
-        return g;
-    }
-
-    static void Sounds(GameObject go)
-    {
-        GameObject s = P("Click");
-        s.AddComponent<AudioSource>();
-        s.AddComponent<DigitSoundManager>();
-        OptionsSoundManager osm = go.AddComponent<OptionsSoundManager>();
-        osm.LeftPrefab = osm.RightPrefab = osm.UpPrefab = osm.DownPrefab = osm.UsePrefab = osm.UnusePrefab = s;
-    }
-
     /// <summary>The in-room options menu, open: one LeaveButton entry and its confirm box.</summary>
     static OptionsMenu LeaveMenu()
     {
-        GameObject entry = P("Leave");
-        entry.AddComponent<RectTransform>();
-        P("Label", entry).AddComponent<Text>();
-        entry.AddComponent<LeaveButton>();
-        GameObject box = P("Warning");
-        box.AddComponent<RectTransform>();
-        WarningBox warning = box.AddComponent<WarningBox>();
-        warning.okButton = P("OK", box).AddComponent<Button>();
-        warning.cancelButton = P("Cancel", box).AddComponent<Button>();
-
-        GameObject canvas = new GameObject("Canvas");
-        canvas.AddComponent<CanvasScaler>();
-        GameObject menu = new GameObject("Menu");
-        menu.SetActive(false);
-        menu.transform.SetParent(canvas.transform, false);
-        menu.AddComponent<RectTransform>();
-        Sounds(menu);
-        OptionsMenu om = menu.AddComponent<OptionsMenu>();
-        om.config = new OptionsMenu.Config { menuPrefabs = new[] { entry } };
-        om.warningBoxPrefab = box;
-        menu.SetActive(true); // wakes, builds and hides itself
-        menu.SetActive(true); // the player opens it
+        OptionsMenu om = MenuRig.Build(MenuRig.Entry<LeaveButton>("Leave"));
+        om.gameObject.SetActive(true); // the player opens it
         Frames(1);
         return om;
     }
@@ -180,7 +144,7 @@ public class ReadyLeaveTests : LobbyTest
         Frames(3);
         GameObject options = new GameObject("Options");
         options.SetActive(false);
-        Sounds(options);
+        MenuRig.Sounds(options);
         OptionsMenuController menu = options.AddComponent<OptionsMenuController>();
         options.SetActive(true);
         Frames(1);

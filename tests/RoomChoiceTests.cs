@@ -9,28 +9,6 @@ public abstract class LobbyTest : GameTest
     protected static CSteamID Me => SteamStandIn.LocalUser.Id;
     protected static int Scene => SceneManager.GetActiveScene().buildIndex;
 
-    protected static T Menu<T>() where T : Component =>
-        Object.FindObjectOfType<LobbyUIController>().GetComponentInChildren<T>(true);
-
-    /// <summary>The local player creates a lobby through the menu; returns its id.</summary>
-    protected static CSteamID CreateOwnLobby()
-    {
-        Menu<LobbyListController>().createButton();
-        Frames(3);
-        SteamMatchmaking.RequestLobbyList();
-        Frames(2);
-        return SteamMatchmaking.GetLobbyByIndex(0);
-    }
-
-    /// <summary>The local player joins a lobby a remote user owns.</summary>
-    protected static (SteamStandInUser owner, CSteamID lobby) JoinRemoteLobby(int level = 2)
-    {
-        var (owner, lobby) = RemoteLobby("Ann", level);
-        Net.JoinLobby(lobby.m_SteamID);
-        Frames(3);
-        return (owner, lobby);
-    }
-
     protected static string Data(CSteamID lobby, string key) => SteamMatchmaking.GetLobbyData(lobby, key);
 
     protected static bool Shown(GameObject go) => go.activeSelf;

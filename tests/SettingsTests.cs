@@ -7,12 +7,6 @@ using Xunit;
 
 public class SettingsTests : GameTest
 {
-    static FirstPersonController Player()
-    {
-        StartLobby();
-        return Array.Find(UnityEngine.Object.FindObjectsOfType<FirstPersonController>(), f => f.isLocalPlayer);
-    }
-
     static T Slider<T>(Component parent, Action<T> setup) where T : OptionsSlider => Spawn<T>(typeof(T).Name, s =>
     {
         Text label = new GameObject("Label").AddComponent<Text>();

@@ -25,10 +25,10 @@ public class VRControlTests : GameTest
         hand.AddComponent<Animator>();
         hand.AddComponent<VRTK_InteractTouch>();
         hand.AddComponent<VRTK_InteractGrab>();
-        MenuRig.Prefab("Model", hand).AddComponent<controllerAnimations>();
+        LobbyScene.Prefab("Model", hand).AddComponent<controllerAnimations>();
         prefab.AddComponent<dpadMovement>().controller = hand.AddComponent<VRTK_ControllerEvents>();
         hand.AddComponent<optionsControllerListener>();
-        GameObject click = MenuRig.Prefab("TurnSound");
+        GameObject click = LobbyScene.Prefab("TurnSound");
         click.AddComponent<ToggleSoundController>().openingSounds = new[] { AudioClip.Create("click", 44100, 1, 44100, false) };
         prefab.AddComponent<dpadTurner>().turnerAudioPrefab = click;
 
