@@ -6,26 +6,26 @@ namespace VRTK
 {
     public class VRTK_InteractTouch : MonoBehaviour
     {
-        GameObject touchedObject;
+        internal VRTK_InteractableObject touched;
 
-        public GameObject GetTouchedObject() { return touchedObject; }
+        public GameObject GetTouchedObject() { return touched != null ? touched.gameObject : null; }
 
         // Touches the interactable on obj or its parents (none: nothing touched).
         public void ForceTouch(GameObject obj)
         {
             var io = obj != null ? obj.GetComponentInParent<VRTK_InteractableObject>() : null;
-            if (io != null && io.gameObject == touchedObject) return;
+            if (io != null && io == touched) return;
             ForceStopTouching();
             if (io == null || !io.enabled) return;
-            touchedObject = io.gameObject;
+            touched = io;
             if (!io.touching.Contains(this)) io.touching.Add(this);
             io.StartTouching(this);
         }
 
         public void ForceStopTouching()
         {
-            var io = touchedObject != null ? touchedObject.GetComponent<VRTK_InteractableObject>() : null;
-            touchedObject = null;
+            var io = touched;
+            touched = null;
             if (io == null) return;
             io.touching.Remove(this);
             io.StopTouching(this);
@@ -38,12 +38,17 @@ namespace VRTK
 
         public GameObject GetUsingObject() { return usingObject != null ? usingObject.gameObject : null; }
 
+        // The interactable the controller's touch component is touching, if any.
+        internal static VRTK_InteractableObject Touched(Component controller)
+        {
+            var touch = controller.GetComponent<VRTK_InteractTouch>();
+            return touch != null ? touch.touched : null;
+        }
+
         // Uses the touched interactable when it is usable and enabled.
         public void AttemptUse()
         {
-            var touch = GetComponent<VRTK_InteractTouch>();
-            var obj = touch != null ? touch.GetTouchedObject() : null;
-            var io = obj != null ? obj.GetComponent<VRTK_InteractableObject>() : null;
+            var io = Touched(this);
             if (io == null || !io.enabled || !io.isUsable) return;
             AttemptStopUse();
             usingObject = io;
@@ -71,9 +76,7 @@ namespace VRTK
         public void AttemptGrab()
         {
             if (grabbedObject != null) return;
-            var touch = GetComponent<VRTK_InteractTouch>();
-            var obj = touch != null ? touch.GetTouchedObject() : null;
-            var io = obj != null ? obj.GetComponent<VRTK_InteractableObject>() : null;
+            var io = VRTK_InteractUse.Touched(this);
             if (io == null || !io.enabled || !io.isGrabbable || io.networkGrabbed || io.IsGrabbed()) return;
             grabbedObject = io;
             io.grabbing = this;
