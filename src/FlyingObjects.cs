@@ -31,8 +31,6 @@ public class FlyingObjects : MonoBehaviour
     {
         if (running)
         {
-            // currentDuration is never reset, so once one run has finished, later triggers stop on
-            // their first frame.
             if (currentDuration < duration)
             {
                 currentDuration += Time.deltaTime;
@@ -40,6 +38,7 @@ public class FlyingObjects : MonoBehaviour
             else
             {
                 running = false;
+                currentDuration = 0;
                 return;
             }
 

@@ -222,8 +222,10 @@ public class LightMotionTests : GameTest
 
         shelf.position = new Vector3(6, 0, 0);
         book.Trigger();
+        stack.Trigger();
         Seconds(2);
         Assert.True(book.transform.position.x < 3.01f && arrived == 1);
+        Assert.All(papers, p => Assert.InRange(p.position.y, 3.99f, 4.1f));
         AssertNoErrors();
     }
 }
