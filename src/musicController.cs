@@ -52,11 +52,11 @@ public class musicController : SoundController
 
             totalTime = GameManager.instance.getMaxTimeNum();
 
-            // Fractions of the maximum room time; quarterTimes holds time remaining, so the phase
-            // moves on once the remaining time drops below each value.
-            quarterTimes[0] = totalTime * 0.271f; //148
+            // Fractions of the maximum room time, largest first; quarterTimes holds time remaining,
+            // so the phase moves on once the remaining time drops below each value.
+            quarterTimes[0] = totalTime * 0.8125f;//443
             quarterTimes[1] = totalTime * 0.5417f;//296
-            quarterTimes[2] = totalTime * 0.8125f;//443
+            quarterTimes[2] = totalTime * 0.271f; //148
             // The fourth boundary is set directly from endingTime in seconds, not as a fraction.
             quarterTimes[3] = endingTime; //555
             quarterTimes[4] = 0;

@@ -118,25 +118,27 @@ public class SoundTests : GameTest
     public void RoomMusicFromRoomConfigPlaysIntroThenEachPhaseUpToTheEnding()
     {
         StartLobby();
-        AudioClip intro = Clip(2, "intro"), q1 = Clip(1, "q1"), q4 = Clip(1, "q4"), end = Clip(3, "end");
+        AudioClip intro = Clip(2, "intro"), q1 = Clip(1, "q1"), q2 = Clip(1, "q2"), q3 = Clip(1, "q3"), q4 = Clip(1, "q4"), end = Clip(3, "end");
         GameObject prefab = EngineHost.CreatePrefab("Music");
         musicController music = prefab.AddComponent<musicController>();
         music.startingClip = intro;
-        music.q1Clips = new[] { q1 }; music.q2Clips = music.q3Clips = new[] { Clip(1, "q23") }; music.q4Clips = new[] { q4 }; music.q5Clip = new[] { end };
+        music.q1Clips = new[] { q1 }; music.q2Clips = new[] { q2 }; music.q3Clips = new[] { q3 }; music.q4Clips = new[] { q4 }; music.q5Clip = new[] { end };
         music.q1MinMaxValues = music.q2MinMaxValues = music.q3MinMaxValues = music.q4MinMaxValues = Vector2.zero;
         music.endingTime = 5;
-        Spawn<GameManager>("GameManager", g => { g.roomConfig.TotalRoomTime = 1; g.roomConfig.RoomMusic = prefab; });
+        Spawn<GameManager>("GameManager", g => { g.roomConfig.TotalRoomTime = 2; g.roomConfig.RoomMusic = prefab; });
         var radio = Spawn<musicCreator>("Radio");
         Frames();
         AudioSource src = radio.GetComponentInChildren<AudioSource>();
 
+        // Phase boundaries of a 120 s room: 97.5, 65, 32.5 and 5 s left.
         Seconds(10.1f);
         Assert.Same(intro, src.clip);
-        Seconds(2.1f);
-        Assert.Same(q1, src.clip);
-        Seconds(35);
-        Assert.Same(q4, src.clip);
-        Seconds(10);
+        foreach ((float wait, AudioClip clip) in new[] { (10f, q1), (30f, q2), (35f, q3), (25f, q4) })
+        {
+            Seconds(wait);
+            Assert.Same(clip, src.clip);
+        }
+        Seconds(7);
         Assert.True(src.clip == end && src.isPlaying);
         AssertNoErrors();
     }
