@@ -120,7 +120,7 @@ public class NetworkObjectTests : RoomTest
     interactableSwitch sw;
     teleportingDoor door;
     LockKey keyLock;
-    interactableObjectNetwork item;
+    interactableObjectNetwork item, bat;
     GameObject key, slot;
 
     void Room() => EnterRoom(() =>
@@ -141,6 +141,7 @@ public class NetworkObjectTests : RoomTest
             k.GetComponent<networkKeyLock>().netID = 24;
         });
         item = Spawn<interactableObjectNetwork>("Item", i => { i.isGrabbable = true; i.GetComponent<networkGrabbable>().netID = 25; });
+        bat = Spawn<interactableObjectNetwork>("Bat", i => { i.isGrabbable = true; i.GetComponent<networkGrabbable>().netID = 26; i.gameObject.AddComponent<BoxCollider>(); });
     });
 
     // Grab message: 0/1 left/right grab, 2/3 release, then position, rotation, velocity, angular velocity.
@@ -183,6 +184,13 @@ public class NetworkObjectTests : RoomTest
         Assert.Null(item.transform.parent);
         Assert.Equal(new Vector3(1, 2, 3), item.transform.position);
         Assert.False(item.networkGrabbed);
+
+        // Knocked by the bat: its place is sent only while the local player holds the bat.
+        item.SendMessage("OnCollisionEnter", new Collision(bat.GetComponent<BoxCollider>()));
+        Assert.Equal(2, Sent(25).Count);
+        Grab(hand, bat);
+        item.SendMessage("OnCollisionEnter", new Collision(bat.GetComponent<BoxCollider>()));
+        Assert.Equal((short)4, BitConverter.ToInt16(Sent(25).Last(), 0));
         AssertNoErrors();
     }
 

@@ -46,6 +46,7 @@ namespace UnityEngine
     public class Collision
     {
         public Collider collider { get; }
+        public Collision(Collider collider) => this.collider = collider;
         public GameObject gameObject => collider != null ? collider.gameObject : null;
     }
 
