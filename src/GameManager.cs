@@ -285,7 +285,6 @@ public class GameManager : Singleton<GameManager>
                         {
                             netScript.sendHelp(hintCounter);
                         }
-                        totalHintsTaken++;
                         onNetworkHint(hintCounter);
 
                         return true;
@@ -303,6 +302,7 @@ public class GameManager : Singleton<GameManager>
     public void onNetworkHint(int hintIndex)
     {
         currentHint = myLocksHint[hintIndex].getHint();
+        totalHintsTaken++;
         // The cooldown is in minutes, e.g. 5 becomes 300 s.
         roomState.RemainingHintTime = roomConfig.HintCooldown*60;
 
@@ -317,7 +317,7 @@ public class GameManager : Singleton<GameManager>
 
     public int getHintCounter()
     {
-        return hintCounter;
+        return totalHintsTaken;
     }
 
     public string getHint()

@@ -36,8 +36,6 @@ public class HollowAchievementManager : MonoBehaviour
             {
                 setAchievement(AchFinishedOnTimeID);
             }
-            // This checks the hint index, not the count of hints taken. It is 0 while no lock has
-            // been skipped past.
             if (GameManager.instance.getHintCounter() == 0)
             {
                 setAchievement(AchFinishedNoHintsID);

@@ -36,7 +36,6 @@ public class IllusionAchievementManager : MonoBehaviour
             {
                 setAchievement(AchFinishedOnTimeID);
             }
-            // This checks the hint index, not the count of hints taken.
             if (GameManager.instance.getHintCounter() == 0)
             {
                 setAchievement(AchFinishedNoHintsID);

@@ -10,7 +10,7 @@ public class AchievementTests : RoomTest
     GameManager game;
     Room1AchievementController room1;
 
-    void Room1() => EnterRoom(() =>
+    void Build()
     {
         diary = Spawn<interactableObjectNetwork>("Diary", i => { i.isGrabbable = true; i.GetComponent<networkGrabbable>().netID = 25; });
         first = Keypad(21, 1);
@@ -18,7 +18,9 @@ public class AchievementTests : RoomTest
         game = Game(45, first, exit);
         room1 = Spawn<Room1AchievementController>("Achievements", a => a.achConfig.loreItems = new[] { diary.gameObject });
         exit.events.OnPush.AddListener(room1.completeRoom);
-    });
+    }
+
+    void Room1() => EnterRoom(Build);
 
     [Fact]
     public void RoomOneAwardsLoreCompletionOnTimeNoHintsAndBounds()
@@ -33,14 +35,23 @@ public class AchievementTests : RoomTest
     }
 
     [Fact]
-    public void LateRoomWithHintsEarnsOnlyCompletion()
+    public void LateRoomWithAHintOnTheFirstLockEarnsOnlyCompletion()
     {
         Room1();
-        Enter(first, 0, 0, 0, 1);
         Assert.True(game.requestNewHint());
         game.setTime(29 * 60);
         Enter(exit, 0, 0, 0, 2);
         Assert.Equal(new[] { "ACH_COMPLETE_COLD_AS_ICE" }, SteamStandIn.Achievements);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void MemberWhoReceivedTheOwnersHintEarnsNoNoHintsAward()
+    {
+        JoinRemoteRoom(Build);
+        FromRemote(10, new byte[] { 0, 0, 0, 0, 0 });
+        Enter(exit, 0, 0, 0, 2);
+        Assert.Equal(new[] { "ACH_TIMEDCOMP_COLD_AS_ICE", "ACH_COMPLETE_COLD_AS_ICE" }, SteamStandIn.Achievements);
         AssertNoErrors();
     }
 
