@@ -6,6 +6,8 @@ using VRTK;
 /// Mouse X and tilts the camera with Mouse Y (times the sensitivity), walks with the
 /// Horizontal/Vertical axes, grabs or drops the item it looks at with the left mouse button and
 /// uses the looked-at lock, switch, door or button, else the held item, with the right button or E.
+/// Escape opens the options menu under the player; while it is open the arrow keys, Return and
+/// Escape drive it, and the player waits.
 /// </summary>
 public class FirstPersonController : MonoBehaviour
 {
@@ -20,6 +22,7 @@ public class FirstPersonController : MonoBehaviour
     private VRTK_InteractUse user;
     private VRTK_InteractableObject held;
     private Transform heldParent;
+    private OptionsMenuController menu;
 
     void Start()
     {
@@ -35,6 +38,8 @@ public class FirstPersonController : MonoBehaviour
         {
             user = gameObject.AddComponent<VRTK_InteractUse>();
         }
+        // The desktop options menu sits hidden under the player.
+        menu = GetComponentInChildren<OptionsMenuController>(true);
     }
 
     public void setSensitivity(float value)
@@ -46,6 +51,16 @@ public class FirstPersonController : MonoBehaviour
     {
         if (!isLocalPlayer)
         {
+            return;
+        }
+        if (menu && menu.gameObject.activeSelf)
+        {
+            DriveMenu();
+            return;
+        }
+        if (menu && Input.GetKeyDown(KeyCode.Escape))
+        {
+            menu.gameObject.SetActive(true);
             return;
         }
         Look();
@@ -64,6 +79,35 @@ public class FirstPersonController : MonoBehaviour
         if (Input.GetMouseButtonDown(1) || Input.GetKeyDown(KeyCode.E))
         {
             Use();
+        }
+    }
+
+    // Escape steps back and closes the menu once there is nothing left to step back from.
+    void DriveMenu()
+    {
+        if (Input.GetKeyDown(KeyCode.UpArrow))
+        {
+            menu.upSelection();
+        }
+        if (Input.GetKeyDown(KeyCode.DownArrow))
+        {
+            menu.downSelection();
+        }
+        if (Input.GetKeyDown(KeyCode.LeftArrow))
+        {
+            menu.leftSelection();
+        }
+        if (Input.GetKeyDown(KeyCode.RightArrow))
+        {
+            menu.rightSelection();
+        }
+        if (Input.GetKeyDown(KeyCode.Return))
+        {
+            menu.useSelection();
+        }
+        if (Input.GetKeyDown(KeyCode.Escape) && menu.unUseSelection())
+        {
+            menu.gameObject.SetActive(false);
         }
     }
 

@@ -161,7 +161,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void SubMenuTreeIsDrivenByTheController()
+    public void DesktopPlayerOpensTheSubMenuTreeWithEscapeAndDrivesItWithKeys()
     {
         StartLobby();
         JoinRemoteLobby();
@@ -184,43 +184,58 @@ public class MenuTests : GameTest
             s.onValueChanged.AddPersistentListener(_ => onChange(s));
             return s;
         }
-        GameObject root = new GameObject("DesktopMenu");
-        root.SetActive(false);
-        OptionsSubMenu graphics = root.AddComponent<OptionsSubMenu>();
-        OptionsSubMenu head = new GameObject("Head").AddComponent<OptionsSubMenu>();
-        head.transform.SetParent(root.transform, false);
-        OptionsChoice quality = Choice(root, "Quality", c => { c.isSlider = true; c.slider = NewSlider(1, s => ctrl.OnQualityChange(s)); });
-        graphics.myChoices = new[] { quality };
-        OptionsChoice volume = Choice(root, "Volume", c => { c.isSlider = true; c.slider = NewSlider(10, s => ctrl.OnMasterChange(s)); });
-        OptionsChoice sub = Choice(root, "Graphics", c => { c.isSubMenu = true; c.subMenu = graphics; });
-        OptionsChoice leave = Choice(root, "Leave", c =>
+        GameObject root = null;
+        OptionsChoice volume = null, leave = null;
+        FirstPersonController player = Spawn<FirstPersonController>("Player", p =>
         {
-            c.isButton = true;
-            c.button = new GameObject("LeaveButton").AddComponent<Button>();
-            c.button.onClick.AddPersistentListener(() => ctrl.OnLeaveButton());
+            p.isLocalPlayer = true;
+            root = new GameObject("DesktopMenu");
+            root.SetActive(false);
+            root.transform.SetParent(p.transform, false);
+            OptionsSubMenu graphics = new GameObject("Graphics").AddComponent<OptionsSubMenu>();
+            graphics.transform.SetParent(root.transform, false);
+            OptionsChoice quality = Choice(root, "Quality", c => { c.isSlider = true; c.slider = NewSlider(1, s => ctrl.OnQualityChange(s)); });
+            graphics.myChoices = new[] { quality };
+            volume = Choice(root, "Volume", c => { c.isSlider = true; c.slider = NewSlider(10, s => ctrl.OnMasterChange(s)); });
+            OptionsChoice sub = Choice(root, "Graphics", c => { c.isSubMenu = true; c.subMenu = graphics; });
+            leave = Choice(root, "Leave", c =>
+            {
+                c.isButton = true;
+                c.button = new GameObject("LeaveButton").AddComponent<Button>();
+                c.button.onClick.AddPersistentListener(() => ctrl.OnLeaveButton());
+            });
+            OptionsSubMenu head = root.AddComponent<OptionsSubMenu>();
+            head.isHead = true;
+            head.myChoices = new[] { volume, sub, leave };
+            MenuRig.Sounds(root);
+            ctrl = root.AddComponent<OptionsMenuController>();
         });
-        head.isHead = true;
-        head.myChoices = new[] { volume, sub, leave };
-        MenuRig.Sounds(head.gameObject);
-        ctrl = head.gameObject.AddComponent<OptionsMenuController>();
-        root.SetActive(true);
         Frames();
+        Press(KeyCode.Escape);
+        Assert.True(root.activeSelf && MenuRig.Playing("Use"));
         Assert.Equal(Color.green, LabelOf(volume).color);
+        Input.SetAxis("Vertical", 1f);
+        Frames(10); // the player waits while the menu is open
+        Input.SetAxis("Vertical", 0f);
+        Assert.Equal(Vector3.zero, player.transform.position);
 
-        ctrl.leftSelection(); // 9 of 10 steps
+        Press(KeyCode.LeftArrow); // 9 of 10 steps
         Assert.Equal(90f, OptionsManager.instance.getMaster(), 3);
-        ctrl.downSelection();
-        ctrl.useSelection(); // into Graphics
-        ctrl.rightSelection();
+        Press(KeyCode.DownArrow);
+        Press(KeyCode.Return); // into Graphics
+        Press(KeyCode.RightArrow);
         Assert.Equal(2, QualitySettings.GetQualityLevel());
-        Assert.False(ctrl.unUseSelection()); // out of Graphics: the menu stays
-        Assert.True(ctrl.unUseSelection()); // nothing left to close
-        ctrl.rightSelection(); // Graphics is no slider
+        Press(KeyCode.Escape); // out of Graphics: the menu stays
+        Assert.True(root.activeSelf);
+        Press(KeyCode.RightArrow); // Graphics is no slider
         Assert.Equal(2, QualitySettings.GetQualityLevel());
+        Press(KeyCode.Escape); // nothing left to step back from
+        Assert.False(root.activeSelf);
 
+        Press(KeyCode.Escape);
         ctrl.setandUseSelection(leave); // a click on the entry
         Assert.Equal(Color.green, LabelOf(leave).color);
-        ctrl.useSelection();
+        Press(KeyCode.Return);
         Assert.False(Net.GetInLobby());
         AssertNoErrors();
     }

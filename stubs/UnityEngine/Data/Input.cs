@@ -48,6 +48,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        E = 101, F, P = 112
+        Return = 13, Escape = 27, E = 101, F, P = 112, UpArrow = 273, DownArrow, RightArrow, LeftArrow
     }
 }
