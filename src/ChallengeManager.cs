@@ -110,8 +110,7 @@ public class ChallengeManager : Singleton<ChallengeManager>
         progress[memberIDs.IndexOf(NetworkManager.instance.GetLocalId())] = myProgress;
 
         int[] arr = new int[1];
-        // Sends the lock index, not myProgress, so the others can receive a lower value.
-        arr[0] = lockindex;
+        arr[0] = myProgress;
 
         NetworkManager.instance.sendToAll(NetworkManager.instance.challengeNetID, arr, false);
         events.OnUpdate.Invoke();

@@ -121,6 +121,8 @@ public class SteamVoiceChatPeer : MonoBehaviour
     /// </summary>
     void GrabNextPacket()
     {
+        lock (PacketQueue)
+        {
         if (PacketQueue.Count > 0)
         {
             KeyValuePair<ulong, VoiceChatPacket> kvp = PacketQueue.First();
@@ -136,6 +138,7 @@ public class SteamVoiceChatPeer : MonoBehaviour
             m_currentlyPlayingPacket = null;
             Buffering = true;
         }
+        }
 
         m_currentlyPlayingPacketSampleIndex = 0;
     }
@@ -148,13 +151,15 @@ public class SteamVoiceChatPeer : MonoBehaviour
     public void OnNewSample(VoiceChatPacket newPacket)
     {
         // do some insane checking here
+        lock (PacketQueue)
+        {
         if (PacketQueue.ContainsKey(newPacket.PacketId))
         {
             Debug.LogError("already have packet " + newPacket.PacketId + ". aborting");
             return;
         }
 
-        if (m_lastPlayedPacketId > newPacket.PacketId)
+        if (m_lastPlayedPacketId > newPacket.PacketId || (m_currentlyPlayingPacket != null && m_currentlyPlayingPacket.PacketId == newPacket.PacketId))
         {
             Debug.Log("throwing out old packet " + newPacket.PacketId);
             return;
@@ -167,5 +172,6 @@ public class SteamVoiceChatPeer : MonoBehaviour
         newPacket.Decode();
 
         PacketQueue.Add(newPacket.PacketId, newPacket);
+        }
     }
 }

@@ -608,7 +608,7 @@ public class SteamworksSDK : MonoBehaviour, INetworkSDK
             float result = 0;
             try
             {
-                result = float.Parse(SteamMatchmaking.GetLobbyData(currentLobby, "timeLeft"));
+                result = float.Parse(SteamMatchmaking.GetLobbyData(currentLobby, "timeLeft"), System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (System.FormatException)
             {
@@ -616,7 +616,7 @@ public class SteamworksSDK : MonoBehaviour, INetworkSDK
             }
             return result;
         }
-        set { SteamMatchmaking.SetLobbyData(currentLobby, "timeLeft", value.ToString()); ; }
+        set { SteamMatchmaking.SetLobbyData(currentLobby, "timeLeft", value.ToString(System.Globalization.CultureInfo.InvariantCulture)); ; }
     }
 
     /// <summary>

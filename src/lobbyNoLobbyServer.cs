@@ -232,10 +232,10 @@ public class lobbyNoLobbyServer : Singleton<lobbyNoLobbyServer> {
     /// </summary>
     void OnChatUpdate(LobbyChatUpdate_t result) {
         SteamMatchmaking.RequestLobbyData(currentLobby);
-        // 1 means a user entered and 2 means a user left; any other state change is only logged.
+        // 1 means a user entered; any other state change (left, disconnected, kicked, banned) means the user is gone.
         if(result.m_rgfChatMemberStateChange == 1 && !members.Contains(result.m_ulSteamIDUserChanged)) {
             members.Add(result.m_ulSteamIDUserChanged);
-        } else if(result.m_rgfChatMemberStateChange == 2 && members.Contains(result.m_ulSteamIDUserChanged)) {
+        } else if(result.m_rgfChatMemberStateChange != 1 && members.Contains(result.m_ulSteamIDUserChanged)) {
             members.Remove(result.m_ulSteamIDUserChanged);
         } else {
             Debug.LogWarning("Chat Update " + result.m_rgfChatMemberStateChange + " was not understood");

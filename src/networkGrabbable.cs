@@ -127,7 +127,9 @@ public class networkGrabbable : networkObject {
             playerWrapper player = Singleton<PlayerManager>.instance.GetPlayer(senderid);
             bool isLeft = bit[0] % 2 == 0;
             if (bit[0] < 2) {
-                player.grab(gameObject, isLeft);
+                if (player) {
+                    player.grab(gameObject, isLeft);
+                }
 
                 myVRTKInt.networkGrabbed = true;
                 myVRTKInt.isDirty = true;

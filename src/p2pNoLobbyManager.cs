@@ -88,7 +88,7 @@ public class p2pNoLobbyManager : Singleton<p2pNoLobbyManager>{
             return;
         }
         else if (target == playerHeader) {//if its another player
-            int index = 0;
+            int index = -1;
             for (int i = 0; i < members.Count; i++) {
                 if (members[i].m_SteamID == remoteid.m_SteamID) {
                     index = i;
@@ -102,7 +102,7 @@ public class p2pNoLobbyManager : Singleton<p2pNoLobbyManager>{
             if (loading)
                 return;
 
-            if (index >= players.Count || players[index] == null) {
+            if (index < 0 || index >= players.Count || players[index] == null) {
                 Debug.LogError("Received " + target + " | " + bytes.Length + " for unknown player, game running: " + gameRunning);
                 return;
             }
@@ -123,7 +123,7 @@ public class p2pNoLobbyManager : Singleton<p2pNoLobbyManager>{
             var temp = Singleton<lobbyNoLobbyServer>.instance.getMembers();
             if (temp.Count < members.Count) {
                 int lostPlayers = members.Count - temp.Count;
-                for (int i = 0; i < members.Count; i++) {
+                for (int i = members.Count - 1; i >= 0; i--) {
                     if (!temp.Contains(members[i])) {
                         Destroy(players[i]);
                         players.RemoveAt(i);
@@ -191,13 +191,13 @@ public class p2pNoLobbyManager : Singleton<p2pNoLobbyManager>{
 
     public void OnJoinLobbySendHandshakes() {
         OnPlayerChange();
-        StartCoroutine(sendMyData());
+        StartCoroutine("sendMyData");
         sendToAll(handshakeHeader, "H");
     }
 
     public void OnExitLobby() {
         sendMyDataBool = false;
-        StopCoroutine(sendMyData());
+        StopCoroutine("sendMyData");
         foreach (var a in players) {
             Destroy(a);
         }
@@ -241,7 +241,7 @@ public class p2pNoLobbyManager : Singleton<p2pNoLobbyManager>{
         players.Clear();
         connectedObjects = new networkObject[65536];
         sendMyDataBool = false;
-        StopCoroutine(sendMyData());
+        StopCoroutine("sendMyData");
 
         loading = true;
 
@@ -302,7 +302,7 @@ public class p2pNoLobbyManager : Singleton<p2pNoLobbyManager>{
 
         if (!sendMyDataBool) {
             if (Singleton<lobbyNoLobbyServer>.instance.getInLobby() || Singleton<lobbyNoLobbyServer>.instance.getGameStarted()) {
-                StartCoroutine(sendMyData());
+                StartCoroutine("sendMyData");
             }
         }
     }
@@ -370,7 +370,7 @@ public class p2pNoLobbyManager : Singleton<p2pNoLobbyManager>{
     }
 
     public playerWrapper getPlayerByID(ulong steamid) {
-        int index = 0;
+        int index = -1;
         for (int i = 0; i < members.Count; i++) {
             if (members[i].m_SteamID == steamid) {
                 index = i;
@@ -378,7 +378,7 @@ public class p2pNoLobbyManager : Singleton<p2pNoLobbyManager>{
             }
         }
 
-        if (index >= players.Count) {
+        if (index < 0 || index >= players.Count) {
             return null;
         }
 

@@ -47,6 +47,10 @@ public class ChallengeTests : RoomTest
         Assert.False(second.done());
         Assert.True(game.requestNewHint());
         Assert.Empty(Sent(10));
+
+        Enter(second, 2, 2, 2, 2);
+        Enter(first, 1, 1, 1, 1);
+        Assert.Equal(new[] { Ints(2), Ints(2) }, Sent(3));
         AssertNoErrors();
     }
 }

@@ -69,6 +69,7 @@ public class OldLobbyTests : GameTest
         bob.SetMemberData(lobby, "ready", "f");
         Frames(3);
         Assert.NotNull(P2P.getPlayerByID(bob.Id.m_SteamID));
+        Assert.Null(P2P.getPlayerByID(Me.m_SteamID));
         Server.ToggleReady();
         Frames(3);
         Assert.Equal("f", SteamMatchmaking.GetLobbyData(lobby, "gameStarted"));
@@ -122,6 +123,7 @@ public class OldLobbyTests : GameTest
     public void JoinRulesAndReadyCooldown()
     {
         StartOldLobby();
+        P2P.sendRate = 0.5f;
         var (cara, started) = RemoteLobby("Cara");
         cara.SetLobbyData(started, "gameStarted", "t");
         Server.JoinLobby(started);
@@ -142,6 +144,12 @@ public class OldLobbyTests : GameTest
         Assert.Equal("t", SteamMatchmaking.GetLobbyMemberData(lobby, Me, "ready"));
         Server.ToggleReady(); // within the one-second cooldown: ignored
         Assert.Equal("t", SteamMatchmaking.GetLobbyMemberData(lobby, Me, "ready"));
+
+        Server.JoinLobby(lobby, true); // leave and rejoin at once: one pose stream
+        Frames(3);
+        ann.ReadP2P();
+        Seconds(5);
+        Assert.InRange(ann.ReadP2P().Count(p => BitConverter.ToUInt16(p.data, 0) == 1), 9, 11);
         AssertNoErrors();
     }
 }

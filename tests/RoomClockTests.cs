@@ -25,11 +25,14 @@ public class RoomClockTests : RoomTest
         Assert.Equal("01:58", clock.text);
 
         Assert.True(game.requestNewHint());
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         game.Win();
         game.Win();
         Assert.Equal(1, wins);
         Assert.Equal("1", SteamMatchmaking.GetLobbyData(Lobby, "hintsUsed"));
         Assert.InRange(float.Parse(SteamMatchmaking.GetLobbyData(Lobby, "timeLeft"), CultureInfo.InvariantCulture), 1f, 1.1f);
+        Assert.InRange(Net.timeLeft, 1f, 1.1f);
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 
         Seconds(7.1f);
         Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);
