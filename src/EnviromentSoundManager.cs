@@ -245,6 +245,7 @@ public class EnviromentSoundManager : MonoBehaviour
         else
         {
             CreateAudioSources();
+            _mainContainer.subContainerIndex = (_mainContainer.subContainerIndex + 1) % _mainContainer.rowPlay.Length;
         }
     }
 

@@ -41,6 +41,7 @@ public class FadeInSound : MonoBehaviour
             currentTime += Time.deltaTime;
             if (currentTime > duration)
             {
+                myAC.volume = targetVolume;
                 currentTime = 0;
                 triggered = false;
                 enabled = false;

@@ -34,6 +34,7 @@ public class FreezerSoundController : SoundController {
 
     public void Shutdown() {
         isRunning = false;
+        StopAllCoroutines();
         PlaySound(shutdownAudioClip);
     }
 

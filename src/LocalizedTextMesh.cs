@@ -43,7 +43,7 @@ public class LocalizedTextMesh : MonoBehaviour
         oneWord = false;
         // Example: 40 chars over 2 lines with lineLength 15 gives 20 > 15, so half size and
         // 30-char lines.
-        if (localizedText.Length / lineCount > lineLength)
+        if (lineLength > 0 && localizedText.Length / lineCount > lineLength)
         {
             length = 2;
             text.fontSize = fontSize / 2;

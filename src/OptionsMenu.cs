@@ -403,21 +403,21 @@ public class OptionsMenu : MonoBehaviour, InteractMenuObject
     }
 
     /// <summary>
-    /// Focus goes back before the callbacks run, so a listener that opens another warning gets a
-    /// correct prevSelection.
+    /// Focus goes back and the box closes before the callbacks run, so a listener that opens another
+    /// warning gets a correct prevSelection and keeps its box open.
     /// </summary>
     public void WarningCancel()
     {
         state.selection = state.prevSelection;
-        warningBoxEvents.WarningCancel.Invoke();
         warningBox.Sleep();
+        warningBoxEvents.WarningCancel.Invoke();
     }
 
     public void WarningOK()
     {
         state.selection = state.prevSelection;
-        warningBoxEvents.WarningConfirm.Invoke();
         warningBox.Sleep();
+        warningBoxEvents.WarningConfirm.Invoke();
     }
 
 }

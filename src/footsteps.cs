@@ -15,7 +15,6 @@ public class footsteps : MonoBehaviour {
             a.Play();
             footstepTime = 1;
         }
-        // Drops by the fixed timestep per frame, so the gap is counted in frames.
-        footstepTime -= Time.fixedDeltaTime;
+        footstepTime -= Time.deltaTime;
     }
 }

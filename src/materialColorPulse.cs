@@ -75,9 +75,9 @@ public class materialColorPulse : MonoBehaviour {
         currentTime = 0;
         if(pulseFrom == null)
         {
-            // With no from material, the first renderer's current material is used, so toPulse
-            // needs at least one entry.
-            pulseFrom = toPulse[0].material;
+            // With no from material, a copy of the first renderer's current material is used, so
+            // toPulse needs at least one entry.
+            pulseFrom = new Material(toPulse[0].material);
         }else if (forceFrom)
         {
             foreach (Renderer r in toPulse)

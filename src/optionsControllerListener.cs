@@ -168,16 +168,15 @@ public class optionsControllerListener : MonoBehaviour
                 }
             }
         }
-        else if (myTurner.enabled)
+        else if (myTurner && myTurner.enabled)
         {
             Vector2 touchPadState = GetComponent<VRTK.VRTK_ControllerEvents>().GetTouchpadAxis();
-            // x runs from -1 to 1, so a press between 0.4 and 0.6 turns nowhere, and any press
-            // left of 0.4, centre included, turns left.
+            // x runs from -1 to 1, so a press between -0.6 and 0.6, centre included, turns nowhere.
             if (touchPadState.x > 0.6)
             { // turn in right direction
                 myTurner.TurnRight();
             }
-            else if (touchPadState.x < 0.4)
+            else if (touchPadState.x < -0.6)
             { // turn in left direction
                 myTurner.TurnLeft();
             }
@@ -286,14 +285,14 @@ public class optionsControllerListener : MonoBehaviour
             if (e.touchpadAxis[0] > 0.8) // far right
             {
                 touchpadHorizontalState = 1;
-                if (myTurner.enabled) {
+                if (myTurner && myTurner.enabled) {
                     myTurner.TurnRight();
                 }
             }
             else if (e.touchpadAxis[0] < -0.8) // far left
             {
                 touchpadHorizontalState = -1;
-                if (myTurner.enabled) {
+                if (myTurner && myTurner.enabled) {
                     myTurner.TurnLeft();
                 }
             }
@@ -308,7 +307,7 @@ public class optionsControllerListener : MonoBehaviour
                 if (e.touchpadAxis[0] < -0.8) // far left
                 {
                     touchpadHorizontalState = -1;
-                    if (myTurner.enabled) {
+                    if (myTurner && myTurner.enabled) {
                         myTurner.TurnLeft();
                     }
                 }
@@ -322,7 +321,7 @@ public class optionsControllerListener : MonoBehaviour
                 if (e.touchpadAxis[0] > 0.8) // far right
                 {
                     touchpadHorizontalState = 1;
-                    if (myTurner.enabled) {
+                    if (myTurner && myTurner.enabled) {
                         myTurner.TurnRight();
                     }
                 }

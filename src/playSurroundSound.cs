@@ -42,7 +42,6 @@ public class playSurroundSound : MonoBehaviour {
             }
             asources[a].Play();
         }
-        // triggered is never set true, so Trigger does not block repeated calls.
-        triggered= false;
+        triggered= true;
 	}
 }

@@ -19,14 +19,12 @@ public class snapshotSoundController : SoundController
         // Out-of-range indices are ignored.
         if (i < sounds.Length && i >= 0)
         {
-            // Kept in a field, so a second call before the first ends changes the clip that the
-            // first plays and times.
             index = i;
-            StartCoroutine(playWithSnap());
+            StartCoroutine(playWithSnap(index));
         }
     }
 
-    IEnumerator playWithSnap()
+    IEnumerator playWithSnap(int index)
     {
         myMix.FindSnapshot(snapshot).TransitionTo(transition);
         // The clip starts only once the snapshot transition is complete.

@@ -108,12 +108,14 @@ public class LanguageTests : GameTest
         var wrapped = Mesh("TutorialManager.NoVR.LostItems", 30, 2);
         var halved = Mesh("TutorialManager.NoVR.LostItems", 20, 2);
         var word = Mesh("Options.Game.Fullscreen", 6, 2);
+        var plain = Mesh("Options.Game.Fullscreen");
         Frames();
 
         TextMesh w = wrapped.GetComponent<TextMesh>(), h = halved.GetComponent<TextMesh>(), o = word.GetComponent<TextMesh>();
         Assert.Equal(("Dropped items return to where\nthey were found.", 40), (w.text, w.fontSize));
         Assert.Equal(("Dropped items return to where they were\nfound.", 20), (h.text, h.fontSize));
         Assert.Equal(("Fullscreen", 20), (o.text, o.fontSize));
+        Assert.Equal(40, plain.GetComponent<TextMesh>().fontSize);
 
         Object.FindObjectOfType<LanguageController>().Next();
         Frames();

@@ -100,6 +100,11 @@ public class LightMotionTests : GameTest
             p.toPulse = new Renderer[] { p.gameObject.AddComponent<MeshRenderer>() };
             p.pulseFrom = red; p.pulseTo = blue;
         });
+        var own = Spawn<materialColorPulse>("OwnPulse", p =>
+        {
+            p.toPulse = new Renderer[] { p.gameObject.AddComponent<MeshRenderer>() };
+            p.toPulse[0].sharedMaterial = Mat(Color.green); p.pulseTo = blue;
+        });
         var paintObj = new GameObject("Paint");
         paintObj.SetActive(false);
         paintObj.AddComponent<MeshRenderer>().sharedMaterial = asset;
@@ -126,6 +131,7 @@ public class LightMotionTests : GameTest
         Assert.True(painted != asset && asset.color == Color.white && painted.color != Color.white && painted.color.a == 1);
 
         pulse.Trigger();
+        own.Trigger(); // from the renderer's own colour
         Seconds(0.5f);
         Color half = pulse.GetComponent<Renderer>().material.color;
         Assert.InRange(half.r, 0.45f, 0.55f);
@@ -133,6 +139,8 @@ public class LightMotionTests : GameTest
         Seconds(0.5f);
         Assert.InRange(pulse.GetComponent<Renderer>().material.color.b, 0.95f, 1f);
         pulse.Stop();
+        own.Stop();
+        Assert.Equal(Color.green, own.GetComponent<Renderer>().material.color);
         Assert.Same(red, pulse.GetComponent<Renderer>().sharedMaterial);
         Assert.Equal(Color.red, red.color);
 

@@ -141,6 +141,17 @@ public class MenuTests : GameTest
         Assert.False(EngineHost.QuitRequested);
 
         menu.Use();
+        menu.warningBoxEvents.WarningCancel.AddListener(() => menu.Setanduse(-1)); // a cancel that asks again
+        menu.Unuse();
+        Assert.True(box.Beingused());
+        menu.warningBoxEvents.WarningConfirm.AddListener(() => menu.Setanduse(-1)); // and an OK that does
+        menu.Use();
+        Assert.True(box.Beingused());
+        menu.Unuse();
+        Assert.False(box.Beingused());
+        Assert.False(EngineHost.QuitRequested);
+
+        menu.Use();
         menu.Use(); // OK
         Assert.True(EngineHost.QuitRequested);
         AssertNoErrors();

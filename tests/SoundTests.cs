@@ -176,12 +176,14 @@ public class SoundTests : GameTest
         var esm = Spawn<EnviromentSoundManager>("Ambience", e =>
         {
             e._BackgroundLoopSound.audioClip = bg;
-            e._mainContainer.rowPlay = new[] { 1, 2 };
+            e._mainContainer.rowPlay = new[] { 1, 2, 3 };
             var never = new EnviromentSoundManager.MainContainer.SubContainers { subContainerPropability = 0 };
             var always = new EnviromentSoundManager.MainContainer.SubContainers { _audioProperties = new[] {
                 new EnviromentSoundManager.MainContainer.SubContainers.AudioProperties { audioClip = longOne },
                 new EnviromentSoundManager.MainContainer.SubContainers.AudioProperties { audioClip = shortOne } } };
-            e._mainContainer._subContanier = new[] { never, always };
+            var next = new EnviromentSoundManager.MainContainer.SubContainers { _audioProperties = new[] {
+                new EnviromentSoundManager.MainContainer.SubContainers.AudioProperties { audioClip = shortOne } } };
+            e._mainContainer._subContanier = new[] { never, always, next };
         });
         Frames();
         Transform ambient = esm.transform.Find("EnviromentSounds");
@@ -199,7 +201,7 @@ public class SoundTests : GameTest
         Seconds(2);
         Assert.Equal(0, ambient.childCount);
         Seconds(2.1f);
-        Assert.Equal(2, ambient.childCount);
+        Assert.Equal(1, ambient.childCount);
         AssertNoErrors();
     }
 

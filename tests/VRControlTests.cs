@@ -68,6 +68,8 @@ public class VRControlTests : GameTest
         Assert.Equal(1f, rig.transform.position.z, 2);
 
         Vector3 eye = head.position;
+        PressPad(0f, 0f); // the centre turns nowhere
+        Assert.Equal(0f, rig.transform.eulerAngles.y, 2);
         PressPad(0.7f, 0f); // right of the dead band
         Assert.Equal(90f, rig.transform.eulerAngles.y, 2);
         Assert.True(head.position == eye); // turned about the head
@@ -129,6 +131,14 @@ public class VRControlTests : GameTest
         pad.SetTouchpadAxis(new Vector2(0.9f, 0f));
         PressPad(0.9f, 0f);
         Assert.Equal(0f, Yaw() % 360f, 2);
+
+        GameObject options = new GameObject("Options");
+        options.SetActive(false);
+        pad = Spawn<optionsControllerListener>("Bare controller", l => { l.gameOptions = options; l.gameObject.AddComponent<VRTK_ControllerEvents>(); })
+            .GetComponent<VRTK_ControllerEvents>();
+        Frames();
+        pad.SetTouchpadAxis(new Vector2(0.9f, 0f)); // no turner to turn
+        PressPad(0.9f, 0f);
         AssertNoErrors();
     }
 
