@@ -131,7 +131,10 @@ public class GameManager : Singleton<GameManager>
 
         // Re-reads the hint labels whenever the language changes. The listener is removed in
         // OnDestroy.
-        LocalizationManager.instance.myEvents.OnChange.AddListener(UpdateContents);
+        if (LocalizationManager.instance)
+        {
+            LocalizationManager.instance.myEvents.OnChange.AddListener(UpdateContents);
+        }
      }
 
     public void UpdateContents()
@@ -208,7 +211,7 @@ public class GameManager : Singleton<GameManager>
         yield return new WaitForSeconds(sceneConfig.sceneLoadDelay);
 
         // Only the lobby owner ends the session, which sends every player back together.
-        if (NetworkManager.instance.IsLocalOwner())
+        if (NetworkManager.instance && NetworkManager.instance.IsLocalOwner())
         {
             NetworkManager.instance.SetGameStarted(false);
         }
@@ -226,7 +229,7 @@ public class GameManager : Singleton<GameManager>
     {
         yield return new WaitForSeconds(4f);
 
-        if (NetworkManager.instance.IsLocalOwner())
+        if (NetworkManager.instance && NetworkManager.instance.IsLocalOwner())
         {
             NetworkManager.instance.SetGameStarted(false);
         }

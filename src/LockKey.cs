@@ -212,9 +212,9 @@ public class LockKey : VRTK_InteractableObject, IUnlockable
         {
             if (used)
             {
-                // If the previous key has been pulled out of its slot, the lock resets so this key
-                // can take its place; while it still sits there, nothing happens.
-                if (ActiveRule.Key.transform.parent != ActiveRule.OtherObj.transform)
+                // If the previous key has been pulled out of its slot, or its rule has no slot, the
+                // lock resets so this key can take its place; while it still sits there, nothing happens.
+                if (ActiveRule.OtherObj == null || ActiveRule.Key.transform.parent != ActiveRule.OtherObj.transform)
                 {
                     ActiveRule = null;
                     used = false;
@@ -350,7 +350,7 @@ public class LockKey : VRTK_InteractableObject, IUnlockable
 
             if (used)
             {
-                if (ActiveRule.Key.transform.parent != ActiveRule.OtherObj.transform)
+                if (ActiveRule.OtherObj == null || ActiveRule.Key.transform.parent != ActiveRule.OtherObj.transform)
                 {
                     used = false;
                 }
@@ -437,7 +437,7 @@ public class LockKey : VRTK_InteractableObject, IUnlockable
                     }
                     else
                     {
-                        if (Selected.OtherObj != null)
+                        if (Selected.OtherObj != null && Selected.myType == KeyType.Activate)
                         {
                             //activate
                             Selected.OtherObj.SetActive(true);
@@ -520,10 +520,9 @@ public class LockKey : VRTK_InteractableObject, IUnlockable
             if (ActiveRule != null)
             {
                 footprint = !(ActiveRule.fake);
-                // A rule without OtherObj cannot be checked for placement, so it counts as done.
+                // A rule without OtherObj cannot be checked for placement, so only its fake flag counts.
                 if (ActiveRule.OtherObj == null)
                 {
-                    footprint = true;
                     Debug.LogWarning(name + " has fake keys but a rule doen't have OtherObj set");
                 }
                 else if (ActiveRule.Key.transform.parent != ActiveRule.OtherObj.transform)

@@ -50,7 +50,7 @@ public class MultipleStateSwitchLock : MonoBehaviour {
     {
         // Reducing amount first keeps the single wrap below valid, e.g. 3 states, state 0 -4
         // becomes -1 and then 2.
-        if(amount >= numberOfStates)
+        if(cycle && amount >= numberOfStates)
             amount = amount % numberOfStates;
 
         currentState -= amount;

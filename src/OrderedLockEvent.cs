@@ -29,13 +29,13 @@ public class OrderedLockEvent : MonoBehaviour {
         {
             currentAttemp = false;
         }
-        // After success the counter is not reset, so later presses call OnPush again.
         currentPressed++;
         if(currentPressed >= size)
         {
             if(currentAttemp)
             {
                 events.OnPush.Invoke();
+                currentPressed = 0;
             }
             else
             {

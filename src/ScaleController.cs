@@ -46,10 +46,12 @@ public class ScaleController : MonoBehaviour {
     float CalcTotalMass()
     {
         float sum = 0.0f;
+        HashSet<Rigidbody> counted = new HashSet<Rigidbody>();
         foreach (var col in collidersInside)
         {
-            // Colliders without a rigidbody add nothing to the total.
-            if(col.attachedRigidbody != null)
+            // Colliders without a rigidbody add nothing to the total, and a rigidbody with several
+            // colliders counts once.
+            if(col.attachedRigidbody != null && counted.Add(col.attachedRigidbody))
             {
                 sum += col.attachedRigidbody.mass;
             }

@@ -174,6 +174,18 @@ public class KeyLockTests : RoomPieceTest
         Assert.Equal(slot.transform, real.transform.parent);
         Assert.Equal(1, pushes);
         Assert.True(lk.done());
+
+        // A rule without a slot: the next key takes its place, by touch or replayed from the network.
+        var other = Key("Other", Vector3.zero);
+        var bare = Lock("Bare", Vector3.zero, Rule(fake, LockKey.KeyType.Activate, null, true), Rule(other, LockKey.KeyType.Activate));
+        bare.hasFakes = true;
+        bare.events.OnFakeKey.AddListener(() => fakes++);
+        Frames(1);
+        bare.SendMessage("OnTriggerEnter", fake.GetComponent<Collider>());
+        bare.SendMessage("OnTriggerEnter", other.GetComponent<Collider>());
+        Assert.True(bare.done());
+        bare.networkUnlock(0);
+        Assert.Equal(3, fakes);
         AssertNoErrors();
     }
 }

@@ -149,16 +149,16 @@ public class MechanismTests : RoomPieceTest
         foreach (int i in new[] { 0, 2, 1 }) ordered.switchPressed(i);
         Assert.Empty(log);
         Frames(2); // the fail sound waits past the end of the frame
-        foreach (int i in new[] { 0, 1, 2 }) ordered.switchPressed(i);
+        foreach (int i in new[] { 0, 1, 2, 0, 1, 2 }) ordered.switchPressed(i);
         a.ForceZeroUnlock();
         Seconds(2f);
-        Assert.Equal(new[] { "ordered-", "ordered+" }, log);
+        Assert.Equal(new[] { "ordered-", "ordered+", "ordered+" }, log);
         b.ForceZeroUnlock();
         all.CheckUnlocked(); // starts no second run
         Seconds(0.9f);
-        Assert.Equal(2, log.Count);
+        Assert.Equal(3, log.Count);
         Seconds(2f);
-        Assert.Equal(new[] { "ordered-", "ordered+", "all" }, log);
+        Assert.Equal(new[] { "ordered-", "ordered+", "ordered+", "all" }, log);
         AssertNoErrors();
     }
 
@@ -191,10 +191,14 @@ public class MechanismTests : RoomPieceTest
         Collider weightCol = Put<Rigidbody>("Weight", Vector3.zero, r => r.mass = 1.5f).GetComponent<Collider>();
         scale.SendMessage("OnTriggerEnter", weightCol);
         scale.SendMessage("OnTriggerEnter", weightCol);
+        Collider handle = new GameObject("Handle").AddComponent<BoxCollider>();
+        handle.transform.SetParent(weightCol.transform);
+        scale.SendMessage("OnTriggerEnter", handle); // the weight's second collider
         scale.SendMessage("OnTriggerEnter", new GameObject("Dust").AddComponent<BoxCollider>());
         scale.SendMessage("OnTriggerEnter", Put<Rigidbody>("Can", Vector3.zero).GetComponent<Collider>());
         Assert.Equal(2.5f.ToString("n3") + " kg", readout.text);
         scale.SendMessage("OnTriggerExit", weightCol);
+        scale.SendMessage("OnTriggerExit", handle);
         Assert.Equal(1f.ToString("n3") + " kg", readout.text);
         AssertNoErrors();
     }
