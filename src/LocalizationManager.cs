@@ -93,10 +93,10 @@ public class LocalizationManager : Singleton<LocalizationManager>
         return result;
     }
 
-    void sceneLoaded(Scene s1, LoadSceneMode s2)
+    void sceneLoaded(Scene scene, LoadSceneMode mode)
     {
         // Language buttons appear only in the scene at build index 0.
-        if (s1.buildIndex == 0)
+        if (scene.buildIndex == 0)
         {
             buttons.SetActive(true);
         }

@@ -26,9 +26,9 @@ public class LocalizedActivator : MonoBehaviour
     }
 
     public void UpdateContents() {
-        int num;
+        int activeLang;
         // If the value is not a number, nothing changes, including the current active object.
-        if(!int.TryParse(Singleton<LocalizationManager>.instance.GetLocalizedValue(key), out num))
+        if(!int.TryParse(Singleton<LocalizationManager>.instance.GetLocalizedValue(key), out activeLang))
             return;
         foreach(GameObject g in objs) {
             g.SetActive(false);
@@ -36,7 +36,7 @@ public class LocalizedActivator : MonoBehaviour
         foreach(LocObj l in rules) {
             // Matches on the enum's numeric value, so the enum order must match the numbers in the
             // files.
-            if(((int)l.lang_Code == num)) {
+            if((int)l.lang_Code == activeLang) {
                 objs[l.index].SetActive(true);
                 // Only the first matching rule counts; with no match every object stays hidden.
                 break;

@@ -34,13 +34,13 @@ public class LocalizedMaterial : MonoBehaviour
     }
 
     public void UpdateContents() {
-        int num;
-        if(!int.TryParse(Singleton<LocalizationManager>.instance.GetLocalizedValue(key), out num))
+        int activeLang;
+        if(!int.TryParse(Singleton<LocalizationManager>.instance.GetLocalizedValue(key), out activeLang))
             return;
         foreach(LocMat m in materials) {
             // No break, so if several entries match, the last one wins; with no match the material
             // is kept.
-            if(((int)m.lang_Code == num)) {
+            if((int)m.lang_Code == activeLang) {
                 myR.material = m.mat;
             }
         }

@@ -35,13 +35,13 @@ public class LocalizedRepeatingSoundController : MonoBehaviour
 
     public void UpdateContents()
     {
-        int num;
-        if (!int.TryParse(Singleton<LocalizationManager>.instance.GetLocalizedValue(key), out num))
+        int activeLang;
+        if (!int.TryParse(Singleton<LocalizationManager>.instance.GetLocalizedValue(key), out activeLang))
             return;
         // The last matching entry wins; the clip array is shared, not copied.
         foreach (LocSound l in sounds)
         {
-            if (((int)l.lang_Code == num))
+            if ((int)l.lang_Code == activeLang)
             {
                 myR.SoundsToRepeat = l.clips;
             }

@@ -28,11 +28,11 @@ public class LocalizedText : MonoBehaviour
     {
         text.text = Singleton<LocalizationManager>.instance.GetLocalizedValue(key);
         
-        Color temp = text.color;
+        Color color = text.color;
         // Text made invisible by a zero alpha is made opaque once a value is shown.
-        if (temp.a == 0)
-            temp.a = 1;
-        text.color = temp;
+        if (color.a == 0)
+            color.a = 1;
+        text.color = color;
     }
 
     void OnDestroy()
