@@ -16,8 +16,7 @@ public class ControlsSlider : OptionsSlider
 
     public override void valueChanged()
     {
-        int val = value;  
-        myImg.sprite = images[val];
+        myImg.sprite = images[value];
         base.valueChanged();
     }
 }

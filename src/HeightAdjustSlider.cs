@@ -13,10 +13,10 @@ public class HeightAdjustSlider : OptionsSlider
 
     public override void Start()
     {
-        SteamVR_PlayArea tempScript = GetComponentInParent<SteamVR_PlayArea>();
-        if (tempScript)
+        SteamVR_PlayArea playArea = GetComponentInParent<SteamVR_PlayArea>();
+        if (playArea)
         {
-            parent = tempScript.gameObject;
+            parent = playArea.gameObject;
         }
         lastValue = value;
         if (NetworkManager.instance)
@@ -31,12 +31,11 @@ public class HeightAdjustSlider : OptionsSlider
         // Outside VR the value is neither applied nor recorded, and lastValue stays stale.
         if (NetworkManager.instance && NetworkManager.instance.isVR)
         {
-            int val = value;
             // Moves by the difference from the last applied value, so the offsets add up on the
             // existing play-area height.
-            float calced = (val - lastValue) * multiplier;
+            float offset = (value - lastValue) * multiplier;
             Vector3 newPos = parent.transform.position;
-            newPos.y += calced;
+            newPos.y += offset;
             parent.transform.position = newPos;
             lastValue = value;
             NetworkManager.instance.heightAdjust = (lastValue - 5) * multiplier;

@@ -27,18 +27,17 @@ public class MSAASlider : OptionsSlider
 
     public override void valueChanged()
     {
-        int val = value;
-        if (val == 3)
+        if (value == 3)
         {
             ppl.antialiasingMode = PostProcessLayer.Antialiasing.SubpixelMorphologicalAntialiasing;
             ppl.subpixelMorphologicalAntialiasing.quality = SubpixelMorphologicalAntialiasing.Quality.High;
         }
-        else if (val == 2)
+        else if (value == 2)
         {
             ppl.antialiasingMode = PostProcessLayer.Antialiasing.SubpixelMorphologicalAntialiasing;
             ppl.subpixelMorphologicalAntialiasing.quality = SubpixelMorphologicalAntialiasing.Quality.Medium;
         }
-        else if (val == 0)
+        else if (value == 0)
         {
             ppl.antialiasingMode = PostProcessLayer.Antialiasing.None;
         }
@@ -47,7 +46,7 @@ public class MSAASlider : OptionsSlider
             ppl.antialiasingMode = PostProcessLayer.Antialiasing.SubpixelMorphologicalAntialiasing;
             ppl.subpixelMorphologicalAntialiasing.quality = SubpixelMorphologicalAntialiasing.Quality.Low;
         }
-        PlayerPrefs.SetInt("SMAA", val);
+        PlayerPrefs.SetInt("SMAA", value);
         base.valueChanged();
     }
 }

@@ -47,21 +47,21 @@ public class MixerSoundSlider : OptionsSlider
     {
         // Percent = value/(max-min)*100. The result is mapped linearly between the mixer default
         // (100%) and -60 dB (0%). With a default of 0 and 50%, this gives -30.
-        float val = (float)value / (maxValue - minValue) * 100.0f;
-        if (val < 0.0f)
+        float percent = (float)value / (maxValue - minValue) * 100.0f;
+        if (percent < 0.0f)
         {
-            val = 0.0f;
+            percent = 0.0f;
         }
-        else if (val > 100.0f)
+        else if (percent > 100.0f)
         {
-            val = 100.0f;
+            percent = 100.0f;
         }
-        myMixer.SetFloat(floatName, defaultValue - (60.0f + defaultValue) * (1 - (val / 100.0f)));
+        myMixer.SetFloat(floatName, defaultValue - (60.0f + defaultValue) * (1 - (percent / 100.0f)));
         if (SoundOptionsHelper.instance)
         {
-            SoundOptionsHelper.instance.Master.SetFloat(floatName, defaultValue - (60.0f + defaultValue) * (1 - (val / 100.0f)));
+            SoundOptionsHelper.instance.Master.SetFloat(floatName, defaultValue - (60.0f + defaultValue) * (1 - (percent / 100.0f)));
         }
-        PlayerPrefs.SetInt(floatName, (int)value);
+        PlayerPrefs.SetInt(floatName, value);
     }
 
     /// <summary>

@@ -62,10 +62,10 @@ public class OptionsMenu : MonoBehaviour, InteractMenuObject
                 {
                     menuItems.Add(menuItem);
                 }
-                var tempButton = newMenuObject.GetComponent<Button>();
-                if (tempButton)
+                var menuButton = newMenuObject.GetComponent<Button>();
+                if (menuButton)
                 {
-                    menuButtons.Add(tempButton);
+                    menuButtons.Add(menuButton);
                 }
             }
 
@@ -121,26 +121,26 @@ public class OptionsMenu : MonoBehaviour, InteractMenuObject
                 ButtonEvent be;
                 // Copy of i for the lambdas; capturing i itself would give them the final loop
                 // value.
-                int temp = i;
+                int index = i;
                 be = button.GetComponentInChildren<ButtonEvent>(true);
                 // Buttons with no inspector listeners get select-and-use, while buttons already
                 // wired in the inspector only get selected.
                 if (button.onClick.GetPersistentEventCount() == 0)
                 {
-                    button.onClick.AddListener(() => { Setanduse(temp); });
+                    button.onClick.AddListener(() => { Setanduse(index); });
                     if (be)
                     {
-                        be.events.OnPush.AddListener(() => { Setanduse(temp); });
+                        be.events.OnPush.AddListener(() => { Setanduse(index); });
                     }
                 }
                 else
                 {
                     // This local is never changed, so the lambda always passes false.
                     bool used = false;
-                    button.onClick.AddListener(() => { Setanduse(temp, used); });
+                    button.onClick.AddListener(() => { Setanduse(index, used); });
                     if (be)
                     {
-                        be.events.OnPush.AddListener(() => { Setanduse(temp, used); });
+                        be.events.OnPush.AddListener(() => { Setanduse(index, used); });
                     }
                 }
             }
@@ -149,29 +149,29 @@ public class OptionsMenu : MonoBehaviour, InteractMenuObject
 
         // One warning box per menu, hooked to both click and ButtonEvent push so mouse and VR
         // presses both reach WarningOK or WarningCancel.
-        GameObject temple = Instantiate(warningBoxPrefab, transform);
-        warningBox = temple.GetComponent<WarningBox>();
-        ButtonEvent be2;
-        be2 = warningBox.okButton.gameObject.GetComponentInChildren<ButtonEvent>();
-        if (be2)
+        GameObject warningBoxObject = Instantiate(warningBoxPrefab, transform);
+        warningBox = warningBoxObject.GetComponent<WarningBox>();
+        ButtonEvent boxButtonEvent;
+        boxButtonEvent = warningBox.okButton.gameObject.GetComponentInChildren<ButtonEvent>();
+        if (boxButtonEvent)
         {
-            be2.events.OnPush.AddListener(WarningOK);
+            boxButtonEvent.events.OnPush.AddListener(WarningOK);
         }
         warningBox.okButton.onClick.AddListener(WarningOK);
 
-        be2 = warningBox.cancelButton.gameObject.GetComponentInChildren<ButtonEvent>();
-        if (be2)
+        boxButtonEvent = warningBox.cancelButton.gameObject.GetComponentInChildren<ButtonEvent>();
+        if (boxButtonEvent)
         {
-            be2.events.OnPush.AddListener(WarningCancel);
+            boxButtonEvent.events.OnPush.AddListener(WarningCancel);
         }
         warningBox.cancelButton.onClick.AddListener(WarningCancel);
-        temple.transform.localScale = Vector3.one;
-        temple.transform.localRotation = Quaternion.identity;
-        RectTransform tempR = temple.GetComponent<RectTransform>();
-        Vector3 pos = tempR.anchoredPosition3D;
+        warningBoxObject.transform.localScale = Vector3.one;
+        warningBoxObject.transform.localRotation = Quaternion.identity;
+        RectTransform boxRect = warningBoxObject.GetComponent<RectTransform>();
+        Vector3 pos = boxRect.anchoredPosition3D;
         pos.z = 0;
-        tempR.anchoredPosition3D = pos;
-        temple.SetActive(false);
+        boxRect.anchoredPosition3D = pos;
+        warningBoxObject.SetActive(false);
 
         // Starts hidden; enabling it later triggers OnEnable and Show.
         gameObject.SetActive(false);

@@ -37,49 +37,49 @@ public class OptionsMenuController : MonoBehaviour
         doubleButtonReturn = false;
         doubleButtonLeave = false;
         // This assumes minValue is 0. For example, a value of 5 on a 0-10 slider gives 50.
-        float val = s.value / (s.maxValue - s.minValue) * 100;
-        Singleton<OptionsManager>.instance.setMaster(val);
+        float percent = s.value / (s.maxValue - s.minValue) * 100;
+        Singleton<OptionsManager>.instance.setMaster(percent);
     }
 
     public void OnMusicChange(Slider s)
     {
         doubleButtonReturn = false;
         doubleButtonLeave = false;
-        float val = s.value / (s.maxValue - s.minValue) * 100;
-        Singleton<OptionsManager>.instance.setMusic(val);
+        float percent = s.value / (s.maxValue - s.minValue) * 100;
+        Singleton<OptionsManager>.instance.setMusic(percent);
     }
 
     public void OnVoiceChange(Slider s)
     {
         doubleButtonReturn = false;
         doubleButtonLeave = false;
-        float val = s.value / (s.maxValue - s.minValue) * 100;
-        Singleton<OptionsManager>.instance.setVoice(val);
+        float percent = s.value / (s.maxValue - s.minValue) * 100;
+        Singleton<OptionsManager>.instance.setVoice(percent);
     }
 
     public void OnQualityChange(Slider s)
     {
         doubleButtonReturn = false;
         doubleButtonLeave = false;
-        int val = (int)s.value;
-        Singleton<OptionsManager>.instance.setPreset(val);
+        int preset = (int)s.value;
+        Singleton<OptionsManager>.instance.setPreset(preset);
     }
 
     public void OnMSAAChange(Slider s)
     {
         doubleButtonReturn = false;
         doubleButtonLeave = false;
-        int val = (int)s.value;
+        int step = (int)s.value;
         // Maps slider steps 0, 1, 2 and 3 to 0, 2, 4 and 8 samples, and any other step gives 2.
-        if(val == 3)
+        if(step == 3)
         {
             Singleton<OptionsManager>.instance.setMSAA(8);
         }
-        else if(val == 2)
+        else if(step == 2)
         {
             Singleton<OptionsManager>.instance.setMSAA(4);
         }
-        else if(val == 0){
+        else if(step == 0){
             Singleton<OptionsManager>.instance.setMSAA(0);
         }
         else

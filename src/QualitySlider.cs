@@ -9,10 +9,10 @@ public class QualitySlider : OptionsSlider
 {
     public override void Start()
     {
-        int tempVal = QualitySettings.GetQualityLevel();
-        if (tempVal != value)
+        int level = QualitySettings.GetQualityLevel();
+        if (level != value)
         {
-            value = tempVal;
+            value = level;
             Debug.Log(value);
             valueChanged();
         }

@@ -16,7 +16,6 @@ public class ResolutionSlider : OptionsSlider
         minValue = 0;
         maxValue = resolutions.Length - 1;
 
-        Resolution tempR = Screen.currentResolution;
         // When the current size is not in the list, the value stays at startValue and the label
         // keeps its prefab text.
         for (int i = 0; i < resolutions.Length; i++)

@@ -101,26 +101,26 @@ public class TopLevelMenuItem : MonoBehaviour, InteractMenuObject
 
     private void Expand()
     {
-        foreach (InteractMenuObject obj in state.menuItems)
+        foreach (InteractMenuObject item in state.menuItems)
         {
-            obj.GetGameObject().SetActive(true);
+            item.GetGameObject().SetActive(true);
         }
         state.contracted = false;
     }
     private void Contract()
     {
-        foreach (InteractMenuObject obj in state.menuItems)
+        foreach (InteractMenuObject item in state.menuItems)
         {
-            obj.GetGameObject().SetActive(false);
+            item.GetGameObject().SetActive(false);
         }
         state.contracted = true;
     }
     private void InitAndContract()
     {
-        foreach (InteractMenuObject obj in state.menuItems)
+        foreach (InteractMenuObject item in state.menuItems)
         {
-            obj.Init();
-            obj.GetGameObject().SetActive(false);
+            item.Init();
+            item.GetGameObject().SetActive(false);
         }
         state.contracted = true;
     }
@@ -156,9 +156,9 @@ public class TopLevelMenuItem : MonoBehaviour, InteractMenuObject
     public void Sleep()
     {
         myText.color = originalColor;
-        foreach (InteractMenuObject obj in state.menuItems)
+        foreach (InteractMenuObject item in state.menuItems)
         {
-            obj.Sleep();
+            item.Sleep();
         }
         Contract();
         state.Clear();

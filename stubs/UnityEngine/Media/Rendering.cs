@@ -213,7 +213,6 @@ namespace UnityEngine
         public static int height { get; private set; }
         public static bool fullScreen { get; set; }
         public static Resolution[] resolutions { get; set; } // host may replace the list of modes
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
