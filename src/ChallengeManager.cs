@@ -91,10 +91,10 @@ public class ChallengeManager : Singleton<ChallengeManager>
             {
                 IUnlockable thislock = go.GetComponentInChildren<IUnlockable>();
                 //run a loop here where we add a new actioneated function call for all lock indices
-                int tempint = currLockId;
+                int lockId = currLockId;
                 thislock.addOnSolved(() =>
                 {
-                    this.moveProgress(tempint);
+                    this.moveProgress(lockId);
                 });
                 currLockId++;
             }
@@ -109,10 +109,10 @@ public class ChallengeManager : Singleton<ChallengeManager>
 
         progress[memberIDs.IndexOf(NetworkManager.instance.GetLocalId())] = myProgress;
 
-        int[] arr = new int[1];
-        arr[0] = myProgress;
+        int[] progressData = new int[1];
+        progressData[0] = myProgress;
 
-        NetworkManager.instance.sendToAll(NetworkManager.instance.challengeNetID, arr, false);
+        NetworkManager.instance.sendToAll(NetworkManager.instance.challengeNetID, progressData, false);
         events.OnUpdate.Invoke();
     }
     /// <summary>

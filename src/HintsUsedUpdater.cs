@@ -5,12 +5,12 @@ using UnityEngine;
 [RequireComponent(typeof(TextMesh))]
 public class HintsUsedUpdater : MonoBehaviour
 {
-    TextMesh temp;
+    TextMesh textMesh;
 
     // Start is called before the first frame update
     void Start()
     {
-        temp = GetComponent<TextMesh>();
+        textMesh = GetComponent<TextMesh>();
         NetworkManager.instance.myEvents.OnLobbyInfo.AddListener(SetInfo);
         // The one-second delayed call covers the case where lobby info arrived before the listener
         // was added.
@@ -19,6 +19,6 @@ public class HintsUsedUpdater : MonoBehaviour
 
     public void SetInfo()
     {
-        temp.text = NetworkManager.instance.hintsUsed.ToString();
+        textMesh.text = NetworkManager.instance.hintsUsed.ToString();
     }
 }

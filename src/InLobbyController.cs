@@ -43,8 +43,8 @@ public class InLobbyController : MonoBehaviour
     {
         init();
         // The order of players here sets their order on screen.
-        List<ulong> tmpList = PlayerManager.instance.GetPlayers();
-        foreach (ulong m in tmpList)
+        List<ulong> players = PlayerManager.instance.GetPlayers();
+        foreach (ulong m in players)
         {
             addMember(m);
         }
@@ -53,13 +53,13 @@ public class InLobbyController : MonoBehaviour
     void addMember(ulong memberID)
     {
         GameObject anotherPlayer = Instantiate(LobbyMemberPrefab, transform);
-        MemberView pS = anotherPlayer.GetComponent<MemberView>();
-        pS.MemberID = memberID;
+        MemberView memberView = anotherPlayer.GetComponent<MemberView>();
+        memberView.MemberID = memberID;
         // Lays members out in columns of itemsPerRow. The y position steps down by indent within a
         // column, and each new column moves 1.5 back in z. With 3 per row, the fifth member goes
         // at row 1 of the second column.
-        pS.transform.localPosition = new Vector3(initMemberPosition.x, initMemberPosition.y - ((memberList.Count % itemsPerRow) * indent), initMemberPosition.z - (int)(memberList.Count / itemsPerRow)*1.5f);
-        memberList.Add(pS);
+        memberView.transform.localPosition = new Vector3(initMemberPosition.x, initMemberPosition.y - ((memberList.Count % itemsPerRow) * indent), initMemberPosition.z - (memberList.Count / itemsPerRow)*1.5f);
+        memberList.Add(memberView);
     }
 
     #region buttonStuffs

@@ -35,8 +35,8 @@ public class LobbyListController : MonoBehaviour
     public void updateServerList(bool norefresh = false)
     {
         // Rows are rebuilt from scratch each call, so addLobby can place them by list count.
-        foreach(ServerView temp in lobbyList){
-            Destroy(temp.gameObject);
+        foreach(ServerView row in lobbyList){
+            Destroy(row.gameObject);
         }
         lobbyList.Clear();
         List<Lobby> lobbies = Singleton<NetworkManager>.instance.GetLobbies();
@@ -64,9 +64,9 @@ public class LobbyListController : MonoBehaviour
         
     }
 
-    private bool isLobbyJoinable(Lobby temp)
+    private bool isLobbyJoinable(Lobby lobby)
     {
-        return !temp.isPrivate && !temp.gameStarted;
+        return !lobby.isPrivate && !lobby.gameStarted;
     }
 
     private void addLobby(ServerView sView)

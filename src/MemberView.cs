@@ -23,13 +23,13 @@ public class MemberView : MonoBehaviour
 
     void Awake()
     {
-        TextMesh[] temp = GetComponentsInChildren<TextMesh>();
+        TextMesh[] meshes = GetComponentsInChildren<TextMesh>();
         // Needs exactly two child TextMeshes, first the name and then the ready mark; otherwise
         // both stay null.
-        if (temp.Length == 2)
+        if (meshes.Length == 2)
         {
-            nameMesh = temp[0];
-			readyMesh = temp[1];
+            nameMesh = meshes[0];
+			readyMesh = meshes[1];
         }
     }
 

@@ -463,7 +463,7 @@ public class NetworkManager : Singleton<NetworkManager>
        
     }
 
-    void sceneLoaded(Scene s1, LoadSceneMode s2)
+    void sceneLoaded(Scene scene, LoadSceneMode mode)
     {
         loading = false;
        
@@ -492,9 +492,9 @@ public class NetworkManager : Singleton<NetworkManager>
             System.Buffer.BlockCopy(temp, 0, message, targetBytes.Length, temp.Length);
 
 
-            List<ulong> members_ = backend.GetMembers();
+            List<ulong> members = backend.GetMembers();
 
-            foreach (ulong aMember in members_)
+            foreach (ulong aMember in members)
             {
                 backend.sendData(aMember, message, unreliable);
             }
@@ -543,8 +543,8 @@ public class NetworkManager : Singleton<NetworkManager>
             return backend.MyReady;
 
         }
-        List<ulong> members_ = backend.GetMembers();
-        foreach (ulong aMember in members_)
+        List<ulong> members = backend.GetMembers();
+        foreach (ulong aMember in members)
         {
             if (!backend.GetMemberReady(aMember))
             {

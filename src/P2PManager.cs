@@ -27,11 +27,11 @@ public class P2PManager : Singleton<P2PManager>
         if (NetworkManager.S.IsLocalOwner())
         {
             byte[] message = new byte[sizeof(ulong) * 2]; // 0 denotes a kick, follow by the playerId of the kicked member
-            ulong[] temp = new ulong[2];
-            temp[0] = 0;
-            temp[1] = playerId;
+            ulong[] kickData = new ulong[2];
+            kickData[0] = 0;
+            kickData[1] = playerId;
 
-            System.Buffer.BlockCopy(temp, 0, message, 0, sizeof(ulong) * temp.Length);
+            System.Buffer.BlockCopy(kickData, 0, message, 0, sizeof(ulong) * kickData.Length);
 
             NetworkManager.S.sendToAll(netID, message);
         }
@@ -69,9 +69,9 @@ public class P2PManager : Singleton<P2PManager>
             {
                 return;
             }
-            float[] temp = new float[(data.Length-sizeof(int))/sizeof(float)];
-            System.Buffer.BlockCopy(data, sizeof(int), temp, 0, temp.Length * sizeof(float));
-            player.setData(temp);
+            float[] playerData = new float[(data.Length-sizeof(int))/sizeof(float)];
+            System.Buffer.BlockCopy(data, sizeof(int), playerData, 0, playerData.Length * sizeof(float));
+            player.setData(playerData);
         }
 
 
@@ -107,10 +107,10 @@ public class P2PManager : Singleton<P2PManager>
         {
             if (localPlayer != null)
             {
-                float[] temp = localPlayer.getData();
-                byte[] message = new byte[temp.Length * sizeof(float) + sizeof(int)];
+                float[] playerData = localPlayer.getData();
+                byte[] message = new byte[playerData.Length * sizeof(float) + sizeof(int)];
                 System.Buffer.BlockCopy(head, 0, message, 0, sizeof(int));
-                System.Buffer.BlockCopy(temp, 0, message, sizeof(int), temp.Length * sizeof(float));
+                System.Buffer.BlockCopy(playerData, 0, message, sizeof(int), playerData.Length * sizeof(float));
 
                 NetworkManager.S.sendToAll(netID, message);
             }

@@ -109,12 +109,12 @@ public class PlayerManager : Singleton<PlayerManager>
 
     public List<ulong> GetPlayers()
     {
-        List<ulong> temp = new List<ulong>();
+        List<ulong> players = new List<ulong>();
         foreach(ulong member in members)
         {
-            temp.Add(member);
+            players.Add(member);
         }
-        return temp;
+        return players;
     }
 
     public void RemovePlayer(ulong member)
@@ -165,9 +165,9 @@ public class PlayerManager : Singleton<PlayerManager>
         }
         else
         {
-            Vector3 temp = spawn.transform.position;
-            temp.y += 0.7f;
-            player = GameObject.Instantiate(NoVRPrefab, temp, spawn.transform.rotation);
+            Vector3 spawnPosition = spawn.transform.position;
+            spawnPosition.y += 0.7f;
+            player = GameObject.Instantiate(NoVRPrefab, spawnPosition, spawn.transform.rotation);
             player.GetComponent<FirstPersonController>().isLocalPlayer = true;
         }
 
@@ -193,11 +193,11 @@ public class PlayerManager : Singleton<PlayerManager>
 
             if (NetworkManager.S.isChallenge && NetworkManager.S.currScene!=0)
             {
-                foreach (playerWrapper player_ in objects)
+                foreach (playerWrapper otherPlayer in objects)
                 {
-                    if(player_ != null)
+                    if(otherPlayer != null)
                     {
-                        Renderer[] children = player_.gameObject.GetComponentsInChildren<Renderer>();
+                        Renderer[] children = otherPlayer.gameObject.GetComponentsInChildren<Renderer>();
                         foreach (Renderer rend in children)
                         {
                             rend.enabled = false;

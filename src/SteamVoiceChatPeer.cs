@@ -25,8 +25,8 @@ public class VoiceChatPacket
         DecodedData = new float[Length / 2];
         for (int i = 0; i < DecodedData.Length; i++)
         {
-            short val = System.BitConverter.ToInt16(Data, i * 2);
-            DecodedData[i] = ((float)val) / 32767;
+            short sample = System.BitConverter.ToInt16(Data, i * 2);
+            DecodedData[i] = ((float)sample) / 32767;
         }
     }
 }
@@ -90,11 +90,11 @@ public class SteamVoiceChatPeer : MonoBehaviour
 
             for (int i = 0; i < data.Length; i++)
             {
-                float val = 0;
+                float sample = 0;
 
                 if (m_currentlyPlayingPacket != null)
                 {
-                    val = m_currentlyPlayingPacket.DecodedData[m_currentlyPlayingPacketSampleIndex];
+                    sample = m_currentlyPlayingPacket.DecodedData[m_currentlyPlayingPacketSampleIndex];
                     m_currentlyPlayingPacketSampleIndex++;
                     m_lastPlayedPacketId = m_currentlyPlayingPacket.PacketId;
                     if (m_currentlyPlayingPacketSampleIndex >= m_currentlyPlayingPacket.DecodedData.Length)
@@ -104,7 +104,7 @@ public class SteamVoiceChatPeer : MonoBehaviour
                     }
                 }
 
-                data[i] = val;
+                data[i] = sample;
                 m_streamPosition++;
             }
         }

@@ -257,10 +257,10 @@ public class lobbyNoLobbyServer : Singleton<lobbyNoLobbyServer> {
     public void KickPlayer(CSteamID toKick) {
         if(inLobby && isOwner()) {
             byte[] buffer = new byte[8];
-            ulong[] temp = new ulong[1];
-            temp[0] = toKick.m_SteamID;
+            ulong[] targetId = new ulong[1];
+            targetId[0] = toKick.m_SteamID;
             if(toKick != SteamUser.GetSteamID()) {
-                Buffer.BlockCopy(temp, 0, buffer, 0, buffer.Length);
+                Buffer.BlockCopy(targetId, 0, buffer, 0, buffer.Length);
                 SteamMatchmaking.SendLobbyChatMsg(currentLobby, buffer, buffer.Length);
             }
         }
@@ -270,14 +270,14 @@ public class lobbyNoLobbyServer : Singleton<lobbyNoLobbyServer> {
     /// ID.
     /// </summary>
     void OnChatMsg(LobbyChatMsg_t result) {
-        EChatEntryType test = new EChatEntryType();
+        EChatEntryType entryType = new EChatEntryType();
         CSteamID idDontCare = new CSteamID();
         if(SteamMatchmaking.GetLobbyOwner(currentLobby).m_SteamID == result.m_ulSteamIDUser) {
             byte[] buffer = new byte[100];
-            SteamMatchmaking.GetLobbyChatEntry(currentLobby, (int)result.m_iChatID, out idDontCare, buffer, buffer.Length, out test);
-            ulong[] temp = new ulong[1];
-            Buffer.BlockCopy(buffer, 0, temp, 0, 8);
-            if(temp[0] == SteamUser.GetSteamID().m_SteamID) {
+            SteamMatchmaking.GetLobbyChatEntry(currentLobby, (int)result.m_iChatID, out idDontCare, buffer, buffer.Length, out entryType);
+            ulong[] targetId = new ulong[1];
+            Buffer.BlockCopy(buffer, 0, targetId, 0, 8);
+            if(targetId[0] == SteamUser.GetSteamID().m_SteamID) {
                 LeaveLobby();
             }
         }
@@ -322,13 +322,13 @@ public class lobbyNoLobbyServer : Singleton<lobbyNoLobbyServer> {
     /// never joined.
     /// </summary>
     public void JoinLobby(CSteamID lobbyID, bool haveInv = false) {    
-        string test;
+        string inviteOnly;
         if(!steamWorking) {
             if(inLobby) {
                 LeaveLobby();
             }
-            test = SteamMatchmaking.GetLobbyData(lobbyID, "inviteOnly");
-            if((!haveInv) && (test.CompareTo("t") == 0)) {
+            inviteOnly = SteamMatchmaking.GetLobbyData(lobbyID, "inviteOnly");
+            if((!haveInv) && (inviteOnly.CompareTo("t") == 0)) {
                 return;
             } else {
                 if(SteamMatchmaking.GetLobbyData(lobbyID, "gameStarted").CompareTo("t") != 0) {
@@ -404,8 +404,8 @@ public class lobbyNoLobbyServer : Singleton<lobbyNoLobbyServer> {
         members.Clear();
         int size = SteamMatchmaking.GetNumLobbyMembers(currentLobby);
         for( int a = 0; a < size; a++){
-            CSteamID temp = SteamMatchmaking.GetLobbyMemberByIndex(currentLobby, a);
-            members.Add(temp.m_SteamID);
+            CSteamID member = SteamMatchmaking.GetLobbyMemberByIndex(currentLobby, a);
+            members.Add(member.m_SteamID);
         }
     }
 
@@ -414,9 +414,9 @@ public class lobbyNoLobbyServer : Singleton<lobbyNoLobbyServer> {
     /// </summary>
     public List <CSteamID> getMembers(){
         List <CSteamID> toReturn = new List<CSteamID>();
-        foreach( ulong num in members) {
-            if(num != SteamUser.GetSteamID().m_SteamID) {
-                toReturn.Add(new CSteamID(num));
+        foreach( ulong memberId in members) {
+            if(memberId != SteamUser.GetSteamID().m_SteamID) {
+                toReturn.Add(new CSteamID(memberId));
             }
         }
         return toReturn;
@@ -424,8 +424,8 @@ public class lobbyNoLobbyServer : Singleton<lobbyNoLobbyServer> {
 
     public List <CSteamID> getMembersWithMe(){
         List <CSteamID> toReturn = new List<CSteamID>();
-        foreach( ulong num in members) {
-            toReturn.Add(new CSteamID(num));
+        foreach( ulong memberId in members) {
+            toReturn.Add(new CSteamID(memberId));
         }
         return toReturn;
     }
@@ -459,8 +459,8 @@ public class lobbyNoLobbyServer : Singleton<lobbyNoLobbyServer> {
     void OnGetLobbiesList(LobbyMatchList_t result) {
         lobbyCount = (int)result.m_nLobbiesMatching;
         for(uint i=0;i<result.m_nLobbiesMatching;i++) {
-            CSteamID temp = SteamMatchmaking.GetLobbyByIndex((int)i);
-            SteamMatchmaking.RequestLobbyData(temp);
+            CSteamID lobby = SteamMatchmaking.GetLobbyByIndex((int)i);
+            SteamMatchmaking.RequestLobbyData(lobby);
         }
         myEvents.OnGetLobbyList.Invoke();
     }

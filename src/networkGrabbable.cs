@@ -113,13 +113,13 @@ public class networkGrabbable : networkObject {
         sendCollisionUpdates = false;
 
         if (grabbingObj && bit[0] != 5) {
-            FirstPersonController temp = grabbingObj.GetComponent<FirstPersonController>();
-            if (temp) {
-                temp.ForceRelease();
+            FirstPersonController fpc = grabbingObj.GetComponent<FirstPersonController>();
+            if (fpc) {
+                fpc.ForceRelease();
             }
             else {
-                VRTK.VRTK_InteractGrab temp2 = grabbingObj.GetComponent<VRTK.VRTK_InteractGrab>();
-                temp2.ForceRelease();
+                VRTK.VRTK_InteractGrab interactGrab = grabbingObj.GetComponent<VRTK.VRTK_InteractGrab>();
+                interactGrab.ForceRelease();
             }
             return;
         }
@@ -208,8 +208,8 @@ public class networkGrabbable : networkObject {
             sendTrasform();
         }
         else {
-            networkGrabbable temp = col.gameObject.GetComponent<networkGrabbable>();
-            if (temp && temp.isGrabbedLocally()) {
+            networkGrabbable otherGrabbable = col.gameObject.GetComponent<networkGrabbable>();
+            if (otherGrabbable && otherGrabbable.isGrabbedLocally()) {
                 sendTrasform();
             }
         }

@@ -2,11 +2,11 @@ using UnityEngine;
 
 public class networkTeleportingDoor : networkObject {
 
-    teleportingDoor mySw;
+    teleportingDoor myDoor;
 
     // Use this for initialization
     void Start () {
-        mySw = GetComponent<teleportingDoor>();
+        myDoor = GetComponent<teleportingDoor>();
         setID();
 	}
 	
@@ -16,6 +16,6 @@ public class networkTeleportingDoor : networkObject {
     }
 
     public override void parse(ulong senderid, byte[] msg) {
-        mySw.networkStartUsing();
+        myDoor.networkStartUsing();
     }
 }

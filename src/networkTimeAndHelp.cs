@@ -9,14 +9,14 @@ public class networkTimeAndHelp : networkObject {
 
     public void sendTime(float timeLeft) {
 
-        float[] indexArray = new float[1];
-        indexArray[0] = timeLeft;
+        float[] timeArray = new float[1];
+        timeArray[0] = timeLeft;
 
         byte[] bytes = new byte[5];
-        bool[] doesBool = new bool[1];
-        doesBool[0] = true;
-        System.Buffer.BlockCopy(doesBool, 0, bytes, 0, 1);
-        System.Buffer.BlockCopy(indexArray, 0, bytes, 1, 4);
+        bool[] isTime = new bool[1];
+        isTime[0] = true;
+        System.Buffer.BlockCopy(isTime, 0, bytes, 0, 1);
+        System.Buffer.BlockCopy(timeArray, 0, bytes, 1, 4);
 
         sendUpdate(bytes, false);
     }
@@ -26,10 +26,10 @@ public class networkTimeAndHelp : networkObject {
         byte[] bytes = new byte[5];
         int[] indexArray = new int[1];
         indexArray[0] = lockIndex;
-        bool[] doesBool = new bool[1];
-        doesBool[0] = false;
+        bool[] isTime = new bool[1];
+        isTime[0] = false;
 
-        System.Buffer.BlockCopy(doesBool, 0, bytes, 0, 1);
+        System.Buffer.BlockCopy(isTime, 0, bytes, 0, 1);
         System.Buffer.BlockCopy(indexArray, 0, bytes, 1, 4);
 
         sendUpdate(bytes, false);
@@ -39,9 +39,9 @@ public class networkTimeAndHelp : networkObject {
         if (msg.Length < 5) {
             return;
         }
-        bool[] doesBool = new bool[1];
-        System.Buffer.BlockCopy(msg, 0, doesBool, 0, 1);
-        if (doesBool[0]) {
+        bool[] isTime = new bool[1];
+        System.Buffer.BlockCopy(msg, 0, isTime, 0, 1);
+        if (isTime[0]) {
             float[] timeArray = new float[1];
             System.Buffer.BlockCopy(msg, 1, timeArray, 0, 4);
             Singleton<GameManager>.instance.setTime(timeArray[0]);

@@ -120,11 +120,11 @@ public class p2pNoLobbyManager : Singleton<p2pNoLobbyManager>{
 
     public void OnPlayerChange() {
         if (Singleton<lobbyNoLobbyServer>.instance.getInLobby() || Singleton<lobbyNoLobbyServer>.instance.getGameStarted()) {
-            var temp = Singleton<lobbyNoLobbyServer>.instance.getMembers();
-            if (temp.Count < members.Count) {
-                int lostPlayers = members.Count - temp.Count;
+            var lobbyMembers = Singleton<lobbyNoLobbyServer>.instance.getMembers();
+            if (lobbyMembers.Count < members.Count) {
+                int lostPlayers = members.Count - lobbyMembers.Count;
                 for (int i = members.Count - 1; i >= 0; i--) {
-                    if (!temp.Contains(members[i])) {
+                    if (!lobbyMembers.Contains(members[i])) {
                         Destroy(players[i]);
                         players.RemoveAt(i);
                         SteamNetworking.CloseP2PSessionWithUser(members[i]);
@@ -134,12 +134,12 @@ public class p2pNoLobbyManager : Singleton<p2pNoLobbyManager>{
                     }
                 }
             }
-            else if(temp.Count > members.Count && !Singleton<lobbyNoLobbyServer>.instance.getGameStarted()){//do not run when the game is running!
-                for (int i = players.Count; i < temp.Count; i++) {
-                    spawnNetworkPlayer(temp[i]);
+            else if(lobbyMembers.Count > members.Count && !Singleton<lobbyNoLobbyServer>.instance.getGameStarted()){//do not run when the game is running!
+                for (int i = players.Count; i < lobbyMembers.Count; i++) {
+                    spawnNetworkPlayer(lobbyMembers[i]);
                 }
             }
-            members = temp;
+            members = lobbyMembers;
         }
     }
 
@@ -254,24 +254,24 @@ public class p2pNoLobbyManager : Singleton<p2pNoLobbyManager>{
         }
 
         if (currentScene == tutorialScene) {
-            GameObject temp = GameObject.FindGameObjectWithTag("SpawnPoint");
-            if(temp == null) {
-                temp = gameObject;
+            GameObject spawnPoint = GameObject.FindGameObjectWithTag("SpawnPoint");
+            if(spawnPoint == null) {
+                spawnPoint = gameObject;
             }
 
             bool isVR = Singleton<lobbyNoLobbyServer>.instance.isVR;
-            GameObject localPlayerTemp;
+            GameObject playerObject;
 
             if (isVR) {
-                localPlayerTemp = Instantiate(VRLocalPrefab, temp.transform.position, temp.transform.rotation);
+                playerObject = Instantiate(VRLocalPrefab, spawnPoint.transform.position, spawnPoint.transform.rotation);
             }
             else {
-                localPlayerTemp = Instantiate(NoVRPrefab, temp.transform.position, temp.transform.rotation);
-                localPlayerTemp.GetComponent<FirstPersonController>().isLocalPlayer = true;
+                playerObject = Instantiate(NoVRPrefab, spawnPoint.transform.position, spawnPoint.transform.rotation);
+                playerObject.GetComponent<FirstPersonController>().isLocalPlayer = true;
             }
 
-            localPlayer = localPlayerTemp.AddComponent<playerWrapper>();
-            localPlayer.construct(localPlayerTemp, isVR);
+            localPlayer = playerObject.AddComponent<playerWrapper>();
+            localPlayer.construct(playerObject, isVR);
 
             return;
         }
@@ -279,22 +279,22 @@ public class p2pNoLobbyManager : Singleton<p2pNoLobbyManager>{
             loading = false;
         }
 
-        GameObject temp2 = GameObject.FindGameObjectWithTag("SpawnPoint");
-        if (temp2 == null) {
-            temp2 = gameObject;
+        GameObject spawn = GameObject.FindGameObjectWithTag("SpawnPoint");
+        if (spawn == null) {
+            spawn = gameObject;
         }
 
-        bool isVR2 = Singleton<lobbyNoLobbyServer>.instance.isVR;
-        GameObject localPlayerTemp2;
-        if (isVR2) {
-            localPlayerTemp2 = Instantiate(VRLocalPrefab, temp2.transform.position, temp2.transform.rotation);
+        bool isLocalVR = Singleton<lobbyNoLobbyServer>.instance.isVR;
+        GameObject localPlayerObject;
+        if (isLocalVR) {
+            localPlayerObject = Instantiate(VRLocalPrefab, spawn.transform.position, spawn.transform.rotation);
         }
         else {
-            localPlayerTemp2 = Instantiate(NoVRPrefab, temp2.transform.position, temp2.transform.rotation);
-            localPlayerTemp2.GetComponent<FirstPersonController>().isLocalPlayer = true;
+            localPlayerObject = Instantiate(NoVRPrefab, spawn.transform.position, spawn.transform.rotation);
+            localPlayerObject.GetComponent<FirstPersonController>().isLocalPlayer = true;
         }
-        localPlayer = localPlayerTemp2.AddComponent<playerWrapper>();
-        localPlayer.construct(localPlayerTemp2, isVR2);
+        localPlayer = localPlayerObject.AddComponent<playerWrapper>();
+        localPlayer.construct(localPlayerObject, isLocalVR);
 
         for (int i = 0; i < members.Count; i++) {
             spawnNetworkPlayer(members[i]);
@@ -323,20 +323,20 @@ public class p2pNoLobbyManager : Singleton<p2pNoLobbyManager>{
     }
 
     void spawnNetworkPlayer(CSteamID memberID) {
-        var temp = SteamMatchmaking.GetLobbyMemberData(Singleton<lobbyNoLobbyServer>.instance.getCurrLobby(), memberID, "isVR");
-        bool isVR = (temp.CompareTo("t") == 0);
+        var vrFlag = SteamMatchmaking.GetLobbyMemberData(Singleton<lobbyNoLobbyServer>.instance.getCurrLobby(), memberID, "isVR");
+        bool isVR = (vrFlag.CompareTo("t") == 0);
         GameObject spawn = GameObject.FindGameObjectWithTag("SpawnPoint");
 
-        GameObject tempPlayer;
+        GameObject playerObject;
         if (isVR) {
-            tempPlayer = Instantiate(VROtherPrefab, spawn.transform.position, spawn.transform.rotation);
+            playerObject = Instantiate(VROtherPrefab, spawn.transform.position, spawn.transform.rotation);
         }
         else {
-            tempPlayer = Instantiate(NoVRPrefab, spawn.transform.position, spawn.transform.rotation);
+            playerObject = Instantiate(NoVRPrefab, spawn.transform.position, spawn.transform.rotation);
         }
-        playerWrapper temp2 = tempPlayer.AddComponent<playerWrapper>();
-        temp2.construct(tempPlayer, isVR, SteamFriends.GetFriendPersonaName(memberID));
-        players.Add(temp2);
+        playerWrapper wrapper = playerObject.AddComponent<playerWrapper>();
+        wrapper.construct(playerObject, isVR, SteamFriends.GetFriendPersonaName(memberID));
+        players.Add(wrapper);
     }
 
     public void connectObject(networkObject temp, uint index) {

@@ -167,7 +167,7 @@ namespace Steamworks
             if (i < 0) return false;
             var packet = Me.Inbox[i];
             Me.Inbox.RemoveAt(i);
-            pcubMsgSize = (uint)Math.Min(cubDest, (uint)packet.data.Length);
+            pcubMsgSize = Math.Min(cubDest, (uint)packet.data.Length);
             Array.Copy(packet.data, pubDest, (int)pcubMsgSize);
             psteamIDRemote = packet.from;
             return true;
