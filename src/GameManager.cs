@@ -333,9 +333,9 @@ public class GameManager : Singleton<GameManager>
     /// </summary>
     public string getTip()
     {
-        string tmp = currentTip;
+        string tip = currentTip;
         currentTip = string.Empty;
-        return tmp;
+        return tip;
     }
 
     public string getHintRemaining()
@@ -373,10 +373,10 @@ public class GameManager : Singleton<GameManager>
     /// </summary>
     public void allowNavArea(string name)
     {
-        var movementHem = Camera.main.GetComponentInParent<VRTK.VRTK_BasicTeleport>();
-        if (movementHem)
+        var teleport = Camera.main.GetComponentInParent<VRTK.VRTK_BasicTeleport>();
+        if (teleport)
         {
-            movementHem.allowArea(name);
+            teleport.allowArea(name);
         }
 
         var dpad = Camera.main.GetComponentInParent<dpadMovement>();

@@ -48,26 +48,26 @@ public class ItemExchange : MonoBehaviour
     {
         // The object is tracked by its interactable root, so colliders on several children count
         // as one object.
-        VRTK_InteractableObject tmp = other.gameObject.GetComponentInParent<VRTK_InteractableObject>();
-        if (tmp != null)
+        VRTK_InteractableObject interactable = other.gameObject.GetComponentInParent<VRTK_InteractableObject>();
+        if (interactable != null)
         {
-            if (!objectsInside.Contains(tmp.gameObject))
+            if (!objectsInside.Contains(interactable.gameObject))
             {
-                objectsInside.Add(tmp.gameObject);
+                objectsInside.Add(interactable.gameObject);
             }
         }
     }
 
     private void OnTriggerExit(Collider other)
     {
-        VRTK_InteractableObject tmp = other.gameObject.GetComponentInParent<VRTK_InteractableObject>();
-        if (tmp != null)
+        VRTK_InteractableObject interactable = other.gameObject.GetComponentInParent<VRTK_InteractableObject>();
+        if (interactable != null)
         {
             // Any collider leaving removes the object, even if its other colliders are still
             // inside.
-            if (objectsInside.Contains(tmp.gameObject))
+            if (objectsInside.Contains(interactable.gameObject))
             {
-                objectsInside.Remove(tmp.gameObject);
+                objectsInside.Remove(interactable.gameObject);
             }
         }
     }

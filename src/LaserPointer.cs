@@ -25,8 +25,8 @@ public class LaserPointer : MonoBehaviour
         // transform.
         if (followCamera)
         {
-            FirstPersonController temp = GetComponentInParent<FirstPersonController>();
-            if (!temp.isLocalPlayer)
+            FirstPersonController player = GetComponentInParent<FirstPersonController>();
+            if (!player.isLocalPlayer)
                 followCamera = false;
 
         }

@@ -26,13 +26,13 @@ public class LetterEmissionManager : MonoBehaviour
     /// Lights up only when every listed light is off; with an empty array it always lights up.
     /// </summary>
     private void Triggered(){
-        bool temp = true;
+        bool allOff = true;
         foreach(Light light in lights){
             if(light.isActiveAndEnabled){
-                temp = false;
+                allOff = false;
             }
         }
-        if(temp){
+        if(allOff){
             mat.SetColor("_EmissionColor", Color.white * Mathf.LinearToGammaSpace(maxIntensity));
         }
         else

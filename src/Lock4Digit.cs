@@ -77,7 +77,7 @@ public class Lock4Digit : MonoBehaviour, IUnlockable
     public void changeDigit(int index, int value)
     {
         // -1 clears a slot; anything outside 0 to 9 or an index outside 0 to 3 is ignored.
-        if (value < -1 || value >= 10 || index < 0 || index >= 4)
+        if (value < -1 || value >= 10 || index < 0 || index >= lockID)
             return;
         currComb[index] = value;
         for (int i = 0; i < onChangeObjects.Count; i++)
@@ -227,7 +227,7 @@ public class Lock4Digit : MonoBehaviour, IUnlockable
     {
         // A new all-zero array sums to 0, so this solves only locks whose code is 0; currentIndex
         // is not reset.
-        currComb = new int[4];
+        currComb = new int[lockID];
         Unlock();
     }
 

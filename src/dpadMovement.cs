@@ -73,7 +73,7 @@ public class dpadMovement : MonoBehaviour
 
             // When a NetworkManager exists, its heightAdjust is taken off the probe height before
             // sampling.
-            if ((bool)NetworkManager.instance) {
+            if (NetworkManager.instance) {
                 newPosCamera.y -= NetworkManager.instance.heightAdjust;
                 newPos2Camera.y -= NetworkManager.instance.heightAdjust;
             }

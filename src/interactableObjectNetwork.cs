@@ -101,10 +101,10 @@ public class interactableObjectNetwork : VRTK_InteractableObject
     {
         // A fresh grab clears any pending reset flag, so its later release is sent normally.
         releaseWasNetworkReset = false;
-        GameObject temp = (GameObject)currentGrabbing.gameObject;
-        if (temp)
+        GameObject grabbingObject = currentGrabbing.gameObject;
+        if (grabbingObject)
         {
-            var control = temp.GetComponentInChildren<controllerAnimations>();
+            var control = grabbingObject.GetComponentInChildren<controllerAnimations>();
             if (control)
             {
                 control.Grab();
@@ -115,7 +115,7 @@ public class interactableObjectNetwork : VRTK_InteractableObject
 
         rb.isKinematic = false;
         // The grabbing controller must have a handFinder in its children, or this throws.
-        networkScript.sendGrab(temp, temp.GetComponentInChildren<handFinder>().isLeft);
+        networkScript.sendGrab(grabbingObject, grabbingObject.GetComponentInChildren<handFinder>().isLeft);
 
         if (Room1AchievementController.instance)
         {
@@ -127,7 +127,7 @@ public class interactableObjectNetwork : VRTK_InteractableObject
 
     public override void Ungrabbed(VRTK_InteractGrab previousGrabbing)
     {
-        GameObject temp = (GameObject)previousGrabbing.gameObject;
+        GameObject releasingObject = previousGrabbing.gameObject;
 
         base.Ungrabbed(previousGrabbing);
 
@@ -142,7 +142,7 @@ public class interactableObjectNetwork : VRTK_InteractableObject
             rb.isKinematic = false;
             transform.parent = null;
             // The releasing controller must have a handFinder in its children, or this throws.
-            networkScript.sendRelease(temp, temp.GetComponentInChildren<handFinder>().isLeft);
+            networkScript.sendRelease(releasingObject, releasingObject.GetComponentInChildren<handFinder>().isLeft);
         }
     }
 

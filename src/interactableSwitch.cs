@@ -49,10 +49,10 @@ public class interactableSwitch : VRTK_InteractableObject
         {
             // Only the first child renderer is outlined. Without a renderer, highlighting is
             // skipped.
-            var renObjs = GetComponentInChildren<Renderer>();
-            if(renObjs)
+            var childRenderer = GetComponentInChildren<Renderer>();
+            if(childRenderer)
             {
-                myOutline = renObjs.gameObject.AddComponent<cakeslice.Outline>();
+                myOutline = childRenderer.gameObject.AddComponent<cakeslice.Outline>();
             }
             else
             {
@@ -74,10 +74,10 @@ public class interactableSwitch : VRTK_InteractableObject
 
         if (myOutline == null)
         {
-            var renObjs = GetComponentInChildren<Renderer>();
-            if (renObjs)
+            var childRenderer = GetComponentInChildren<Renderer>();
+            if (childRenderer)
             {
-                myOutline = renObjs.gameObject.AddComponent<cakeslice.Outline>();
+                myOutline = childRenderer.gameObject.AddComponent<cakeslice.Outline>();
             }
             else
             {
@@ -156,13 +156,13 @@ public class interactableSwitch : VRTK_InteractableObject
                 }
             }
 
-            bool tmp = true;
+            bool allDone = true;
             foreach (IUnlockable u in myUnlockables)
             {
                 // With no locks, the result is true.
-                tmp = tmp && u.done(false);
+                allDone = allDone && u.done(false);
             }
-            return tmp;
+            return allDone;
         }
     }
 

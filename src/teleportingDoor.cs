@@ -85,7 +85,7 @@ public class teleportingDoor : VRTK_InteractableObject
     //Let locks override this control, if they exist
     public override void StartUsing(VRTK_InteractUse user)
     {
-        GameObject temp = user.gameObject;
+        GameObject toMove = user.gameObject;
         // localTeleporting blocks repeat uses until actuallyOpen runs, so one press makes one
         // teleport.
         if (!localTeleporting)
@@ -111,16 +111,16 @@ public class teleportingDoor : VRTK_InteractableObject
             {
                 // Climbs from the controller to its parent and then to the object carrying
                 // VRTK_BasicTeleport, so the whole rig moves rather than one hand.
-                if (temp.transform.parent != null)
+                if (toMove.transform.parent != null)
                 {
-                    temp = temp.transform.parent.gameObject;
+                    toMove = toMove.transform.parent.gameObject;
                 }
-                VRTK_BasicTeleport vbt = temp.GetComponentInParent<VRTK_BasicTeleport>();
+                VRTK_BasicTeleport vbt = toMove.GetComponentInParent<VRTK_BasicTeleport>();
                 if (vbt)
                 {
-                    temp = vbt.gameObject;
+                    toMove = vbt.gameObject;
                 }
-                moveObject = temp; //no body script because I am making my own body
+                moveObject = toMove; //no body script because I am making my own body
                 if (openClips.Length > 0)
                 {
                     chosenOpen = openClips[Random.Range(0, openClips.Length)];
