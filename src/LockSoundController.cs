@@ -21,15 +21,15 @@ public class LockSoundController : MonoBehaviour
 
     public void UnlockSuccess()
     {
-        GameObject temp = GameObject.Instantiate(successPrefab, gameObject.transform);
-        temp.transform.position = gameObject.transform.position;
-        GameObject.Destroy(temp, Delay);
+        GameObject sound = GameObject.Instantiate(successPrefab, gameObject.transform);
+        sound.transform.position = gameObject.transform.position;
+        GameObject.Destroy(sound, Delay);
     }
 
     public void UnlockFail()
     {
-        GameObject temp = GameObject.Instantiate(failPrefab, gameObject.transform);
-        temp.transform.position = gameObject.transform.position;
-        GameObject.Destroy(temp, Delay);
+        GameObject sound = GameObject.Instantiate(failPrefab, gameObject.transform);
+        sound.transform.position = gameObject.transform.position;
+        GameObject.Destroy(sound, Delay);
     }
 }

@@ -470,26 +470,26 @@ public class NetworkManager : Singleton<NetworkManager>
         PlayerManager.S.ResetScene();
     }
 
-    public void connectObject(networkObject temp, int index)
+    public void connectObject(networkObject netObject, int index)
     {
         if (index < connectedObjects.Length) {
             if (connectedObjects[index] != null) {
-                Debug.LogError(index + " is being accessed by " + temp.gameObject.name + " but is occupied by " + connectedObjects[index].gameObject.name);
+                Debug.LogError(index + " is being accessed by " + netObject.gameObject.name + " but is occupied by " + connectedObjects[index].gameObject.name);
             }
-            connectedObjects[index] = temp;
+            connectedObjects[index] = netObject;
         }
     }
     /// Message Convenience Functions
     // Since we know our data size and such, we can do these functions neatly and sequentially through a byte array
-    public void sendToAll(int target, byte[] temp, bool unreliable = false)
+    public void sendToAll(int target, byte[] data, bool unreliable = false)
     {
         if (GetInLobby() || backend.GameStarted)
         {
             byte[] targetBytes = BitConverter.GetBytes(target);
-            byte[] message = new byte[temp.Length + targetBytes.Length];
+            byte[] message = new byte[data.Length + targetBytes.Length];
 
             System.Buffer.BlockCopy(targetBytes, 0, message, 0, targetBytes.Length);
-            System.Buffer.BlockCopy(temp, 0, message, targetBytes.Length, temp.Length);
+            System.Buffer.BlockCopy(data, 0, message, targetBytes.Length, data.Length);
 
 
             List<ulong> members = backend.GetMembers();
@@ -501,23 +501,23 @@ public class NetworkManager : Singleton<NetworkManager>
         }
     }
 
-    public void sendToAll(int target, string temp, bool unreliable = false)
+    public void sendToAll(int target, string data, bool unreliable = false)
     {
-        char[] charValue = temp.ToCharArray();
+        char[] charValue = data.ToCharArray();
         byte[] input = new byte[charValue.Length * sizeof(char)];
         System.Buffer.BlockCopy(charValue, 0, input, 0, charValue.Length * sizeof(char));
         sendToAll(target, input, unreliable);
     }
-    public void sendToAll(int target, float[] temp, bool unreliable = false)
+    public void sendToAll(int target, float[] data, bool unreliable = false)
     {
-        byte[] input = new byte[temp.Length * sizeof(float)];
-        System.Buffer.BlockCopy(temp, 0, input, 0, temp.Length * sizeof(float));
+        byte[] input = new byte[data.Length * sizeof(float)];
+        System.Buffer.BlockCopy(data, 0, input, 0, data.Length * sizeof(float));
         sendToAll(target, input, unreliable);
     }
-    public void sendToAll(int target, int[] temp, bool unreliable = false)
+    public void sendToAll(int target, int[] data, bool unreliable = false)
     {
-        byte[] input = new byte[temp.Length * sizeof(int)];
-        System.Buffer.BlockCopy(temp, 0, input, 0, temp.Length * sizeof(int));
+        byte[] input = new byte[data.Length * sizeof(int)];
+        System.Buffer.BlockCopy(data, 0, input, 0, data.Length * sizeof(int));
         sendToAll(target, input, unreliable);
     }
 

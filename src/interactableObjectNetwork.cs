@@ -146,10 +146,10 @@ public class interactableObjectNetwork : VRTK_InteractableObject
         }
     }
 
-    public override void NoVRGrabbed(GameObject temp)
+    public override void NoVRGrabbed(GameObject holder)
     {
         releaseWasNetworkReset = false;
-        networkScript.sendGrab(temp, false);
+        networkScript.sendGrab(holder, false);
         // Without VR the object is held kinematic with no gravity, and both are restored on
         // release.
         rb.isKinematic = true;
@@ -163,7 +163,7 @@ public class interactableObjectNetwork : VRTK_InteractableObject
         OnPickUp.Invoke();
     }
 
-    public override void NoVRUngrabbed(GameObject temp)
+    public override void NoVRUngrabbed(GameObject holder)
     {
         if (releaseWasNetworkReset)
         {
@@ -174,7 +174,7 @@ public class interactableObjectNetwork : VRTK_InteractableObject
             transform.parent = null;
             rb.isKinematic = false;
             rb.useGravity = true;
-            networkScript.sendRelease(temp, false);
+            networkScript.sendRelease(holder, false);
         }
     }
 

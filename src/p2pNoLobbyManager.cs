@@ -144,31 +144,31 @@ public class p2pNoLobbyManager : Singleton<p2pNoLobbyManager>{
     }
 
 
-    public void sendToAll(uint target, string temp, bool unreliable = false) {
-        char[] tempchars = temp.ToCharArray();
+    public void sendToAll(uint target, string data, bool unreliable = false) {
+        char[] tempchars = data.ToCharArray();
         byte[] bytes = new byte[tempchars.Length * 2];
         Buffer.BlockCopy(tempchars, 0, bytes, 0, tempchars.Length*2);
         sendToAll(target, bytes, unreliable);
     }
-    public void sendToAll(uint target, float[] temp, bool unreliable = false) {
-        byte[] bytes = new byte[temp.Length * 4];
-        Buffer.BlockCopy(temp, 0, bytes, 0, temp.Length * 4);
+    public void sendToAll(uint target, float[] data, bool unreliable = false) {
+        byte[] bytes = new byte[data.Length * 4];
+        Buffer.BlockCopy(data, 0, bytes, 0, data.Length * 4);
         sendToAll(target, bytes, unreliable);
     }
-    public void sendToAll(uint target, int[] temp, bool unreliable = false) {
-        byte[] bytes = new byte[temp.Length * 4];
-        Buffer.BlockCopy(temp, 0, bytes, 0, temp.Length * 4);
+    public void sendToAll(uint target, int[] data, bool unreliable = false) {
+        byte[] bytes = new byte[data.Length * 4];
+        Buffer.BlockCopy(data, 0, bytes, 0, data.Length * 4);
         sendToAll(target, bytes, unreliable);
     }
-    public void sendToAll(uint target, byte[] temp, bool unreliable = false) {
+    public void sendToAll(uint target, byte[] data, bool unreliable = false) {
         if (Singleton<lobbyNoLobbyServer>.instance.getInLobby() || Singleton<lobbyNoLobbyServer>.instance.getGameStarted()) {
             ushort tempShort = (ushort)target;
 
             byte[] tempBytes = BitConverter.GetBytes(tempShort);
-            byte[] bytes = new byte[temp.Length + tempBytes.Length];
+            byte[] bytes = new byte[data.Length + tempBytes.Length];
 
             Buffer.BlockCopy(tempBytes, 0, bytes, 0, tempBytes.Length);
-            Buffer.BlockCopy(temp, 0, bytes, tempBytes.Length, temp.Length);
+            Buffer.BlockCopy(data, 0, bytes, tempBytes.Length, data.Length);
 
             if (members == null) {
                 members = new List<CSteamID>();
@@ -248,7 +248,7 @@ public class p2pNoLobbyManager : Singleton<p2pNoLobbyManager>{
         SceneManager.LoadSceneAsync(level);
     }
 
-    void sceneLoaded(Scene s1, LoadSceneMode s2) {
+    void sceneLoaded(Scene scene, LoadSceneMode mode) {
         if(localPlayer != null) {//if this is not the first scene we are loading
             return;
         }
@@ -339,11 +339,11 @@ public class p2pNoLobbyManager : Singleton<p2pNoLobbyManager>{
         players.Add(wrapper);
     }
 
-    public void connectObject(networkObject temp, uint index) {
+    public void connectObject(networkObject netObject, uint index) {
         if(connectedObjects[index] != null) {
-            Debug.LogError(index + " is being accessed by " + temp.gameObject.name + " but is occupied by " + connectedObjects[index].gameObject.name);
+            Debug.LogError(index + " is being accessed by " + netObject.gameObject.name + " but is occupied by " + connectedObjects[index].gameObject.name);
         }
-        connectedObjects[index] = temp;
+        connectedObjects[index] = netObject;
     }
 
     private void OnDestroy() {

@@ -53,8 +53,8 @@ namespace VRTK
         public virtual void StartUsing(VRTK_InteractUse currentUsingObject) { usingBy = currentUsingObject; }
         public virtual void StopUsing(VRTK_InteractUse previousUsingObject) { usingBy = null; }
 
-        public virtual void NoVRGrabbed(GameObject temp) { noVRHolder = temp; }
-        public virtual void NoVRUngrabbed(GameObject temp) { noVRHolder = null; }
+        public virtual void NoVRGrabbed(GameObject holder) { noVRHolder = holder; }
+        public virtual void NoVRUngrabbed(GameObject holder) { noVRHolder = null; }
 
         public virtual void forceReset(bool networked = false) { ForceStopInteracting(); }
 
